@@ -1,0 +1,13 @@
+namespace GameAnalyticsSDK {
+	/// <summary>
+	/// Severity increases from Debug to Critical; Undefined is zero.
+	/// </summary>
+	public enum GAErrorSeverity {
+		Undefined = 0,
+		Debug = 1,
+		Info = 2,
+		Warning = 3,
+		Error = 4,
+		Critical = 5
+	}
+}

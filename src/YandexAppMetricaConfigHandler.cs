@@ -1,0 +1,4 @@
+/// <summary>
+/// Handler that receives a YandexAppMetricaConfig to work on.
+/// </summary>
+public delegate void ConfigUpdateHandler(YandexAppMetricaConfig config);
