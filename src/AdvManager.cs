@@ -48,6 +48,7 @@ public class AdvManager : MonoBehaviour, IInterstitialAdListener, IRewardedVideo
 
         GameObject analytics = AppController.GetInstance().GetGameAnalytics();
         analytics.SetActive(true);
+        GameAnalyticsSDK.GameAnalytics.OnCommandCenterUpdatedEvent += OnCommandCenterUpdateFunction;
         GameAnalyticsSDK.GameAnalytics.Initialize();
     }
 
@@ -83,6 +84,8 @@ public class AdvManager : MonoBehaviour, IInterstitialAdListener, IRewardedVideo
 
     public void ShowInterlevelAd()
     {
+        if (IsInterstitialAvailable())
+            Appodeal.show(Appodeal.INTERSTITIAL);
     }
 
     #region Callbacks
@@ -108,6 +111,7 @@ public class AdvManager : MonoBehaviour, IInterstitialAdListener, IRewardedVideo
     {
         print("Interstitial closed");
         InterstitialsLoaded--;
+        InterstitialCompleted();
     }
 
     public void onInterstitialClicked()

@@ -85,10 +85,9 @@ public class LevelUIController : MonoBehaviour
 					RewardTimerLabel.text = "CLAIM";
 					if(!RewardParticles.gameObject.activeInHierarchy)
 					{
-						// This moves SnailParticles, not RewardParticles, to the icon. The
-						// activeInHierarchy check makes the particles start once instead of every
+						// The activeInHierarchy check makes the particles start once instead of every
 						// frame.
-						SnailParticles.transform.position = RewardIcon.transform.position;
+						RewardParticles.transform.position = RewardIcon.transform.position;
 						RewardParticles.gameObject.SetActive(true);
 						RewardParticles.GetComponent<ParticleSystem>().Play();
 					}

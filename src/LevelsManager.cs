@@ -58,8 +58,7 @@ public class LevelsManager
 				continue;
 			}
 			// Columns are id;file;difficulty;rotation;first-levels flag;group;settings;min level.
-			// The first-levels column is parsed but never copied onto the definition, so
-			// UseForFirstLevels stays false and DisableForFirstLevels is never set.
+			// A first-levels flag of 1 marks a level for the first stages' easy picks.
 			string[] values = lines[i].Trim().Split(';');
 			if (values.Length < 8)
 			{
@@ -80,6 +79,7 @@ public class LevelsManager
 			level.FileName = fileName;
 			level.Difficulty = difficulty;
 			level.RotationType = rotationType;
+			level.UseForFirstLevels = useForFirstLevels == 1;
 			level.Group = group;
 			level.SettingsJson = settingsJson;
 			level.MinLevel = minLevel;
@@ -90,8 +90,7 @@ public class LevelsManager
 
 	/// <summary>
 	/// Returns null when nothing matches. Both exclude lists must be non-null. With
-	/// _justMarkedForFirst set, only levels whose UseForFirstLevels is true qualify, which the
-	/// loader above never sets.
+	/// _justMarkedForFirst set, only levels whose UseForFirstLevels is true qualify.
 	/// </summary>
 	public LevelDefinition GetRandomLevelDefinitionForDifficulty(int _difficulty, List<int> _exclude1, List<int> _exclude2, bool _justMarkedForFirst)
 	{

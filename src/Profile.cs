@@ -37,7 +37,14 @@ public class Profile : MonoBehaviour
 
     public void EnableTest(int _id)
     {
-
+        if (_id == 1)
+        {
+            data.TestEnableApplyNewBall = true;
+        }
+        else if (_id == 3)
+        {
+            data.TestEnableRestartButtonPause = true;
+        }
     }
 
     public void DisableTest(int _id)
