@@ -1,0 +1,90 @@
+// Stand-in for the engine's physics components: bodies and colliders kept as plain state. There is
+// no simulation or collision detection; the host sends OnTriggerEnter itself.
+using System;
+
+namespace UnityEngine
+{
+    public enum ForceMode
+    {
+        Force = 0,
+        Acceleration = 5,
+        Impulse = 1,
+        VelocityChange = 2
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+    }
+
+    public class Rigidbody : Component
+    {
+        private bool mSleeping;
+
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float maxAngularVelocity { get; set; } = 7f;
+        public float angularDrag { get; set; } = 0.05f;
+
+        public Vector3 position
+        {
+            get { return transform.position; }
+            set { transform.position = value; }
+        }
+
+        public bool IsSleeping()
+        {
+            return mSleeping;
+        }
+
+        public void WakeUp()
+        {
+            mSleeping = false;
+        }
+
+        // The torque is given in the body's own axes; Force and Acceleration act over the frame
+        // time (unit mass and inertia), Impulse and VelocityChange at once.
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+            Vector3 change = transform.rotation * torque;
+            if (mode == ForceMode.Force || mode == ForceMode.Acceleration)
+            {
+                change = change * Time.deltaTime;
+            }
+            Vector3 spin = angularVelocity + change;
+            if (spin.magnitude > maxAngularVelocity)
+            {
+                spin = spin.normalized * maxAngularVelocity;
+            }
+            angularVelocity = spin;
+            mSleeping = false;
+        }
+    }
+
+    public class PhysicMaterial : Object
+    {
+        public PhysicMaterial(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public PhysicMaterial material { get; set; }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public float radius { get; set; } = 0.5f;
+    }
+
+    public class MeshCollider : Collider
+    {
+        public bool convex { get; set; }
+    }
+}
