@@ -1,5 +1,4 @@
 // The scenes and prefabs the game loads by name, built as the engine's scene files would set them.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -30,63 +29,66 @@ public static class Scenes
             box.AddComponent<RewardBoxController>().GemParticles = Particles("GemParticles", box.transform);
             return box;
         });
-        EngineHost.RegisterPrefab("Prefabs/StartCollider", () => Make("StartCollider", null, typeof(MeshCollider)));
+        EngineHost.RegisterPrefab("Prefabs/StartCollider", () => Add<MeshCollider>("StartCollider", null).gameObject);
         foreach (string effect in new[] { "FinalResurection", "Firework", "WaterSplash" })
         {
-            EngineHost.RegisterPrefab("Effects/" + effect, () => Make(effect, null, typeof(ParticleSystem)));
+            EngineHost.RegisterPrefab("Effects/" + effect, () => Add<ParticleSystem>(effect, null).gameObject);
         }
     }
 
     static void BuildSplash()
     {
-        Transform canvas = Make("Canvas", null, typeof(Canvas)).transform;
-        Image bg = Make("Bg", canvas, typeof(Image)).GetComponent<Image>();
+        Transform canvas = Add<Canvas>("Canvas", null).transform;
         SplashSceneController splash = canvas.gameObject.AddComponent<SplashSceneController>();
-        splash.bg = bg;
-        splash.ourLogo = Make("Logo", canvas, typeof(Image)).GetComponent<Image>();
+        splash.bg = Add<Image>("Bg", canvas);
+        splash.ourLogo = Add<Image>("Logo", canvas);
     }
 
     static void BuildLevel()
     {
-        GameObject app = Make("AppController", null, typeof(AppController), typeof(IAPManager), typeof(Profile));
-        AppController appController = app.GetComponent<AppController>();
-        appController.AppMetrica = Make("AppMetrica", null, typeof(AppMetrica)).GetComponent<AppMetrica>();
-        appController.GameAnalytics = Make("GameAnalytics", null, typeof(GameAnalyticsSDK.GameAnalytics));
+        AppController appController = Add<AppController>("AppController", null);
+        appController.gameObject.AddComponent<IAPManager>();
+        appController.gameObject.AddComponent<Profile>();
+        appController.AppMetrica = Add<AppMetrica>("AppMetrica", null);
+        appController.GameAnalytics = Add<GameAnalyticsSDK.GameAnalytics>("GameAnalytics", null).gameObject;
 
-        GameObject ball = Make("Ball", null, typeof(Rigidbody), typeof(SphereCollider), typeof(TrailRenderer));
+        GameObject ball = Add<Rigidbody>("Ball", null).gameObject;
+        ball.AddComponent<SphereCollider>();
+        ball.AddComponent<TrailRenderer>();
         BallController ballController = ball.AddComponent<BallController>();
         ballController.BallModel = Model("BallModel", ball.transform);
         ballController.SpikesModel = Model("SpikesModel", ball.transform);
-        ballController.SplashPartickles = Make("SplashParticles", ball.transform, typeof(ParticleSystem));
+        ballController.SplashPartickles = Add<ParticleSystem>("SplashParticles", ball.transform).gameObject;
 
-        GameObject mainCamera = Make("Main Camera", null, typeof(Camera), typeof(CALRIRO.GradientBackground));
+        Camera mainCamera = Add<Camera>("Main Camera", null);
+        mainCamera.gameObject.AddComponent<CALRIRO.GradientBackground>();
         mainCamera.transform.position = new Vector3(0f, 5f, -8f);
-        GameObject raycastCamera = Make("RaycastCamera", null, typeof(Camera));
-        GameObject mainLight = Make("MainLight", null, typeof(Light));
+        Camera raycastCamera = Add<Camera>("RaycastCamera", null);
+        Light mainLight = Add<Light>("MainLight", null);
         mainLight.transform.eulerAngles = new Vector3(50f, -30f, 0f);
-        GameObject ballLight = Make("BallLight", null, typeof(Light));
-        GameObject bottomPlane = Make("BottomPlane", null, typeof(MeshCollider));
-        bottomPlane.GetComponent<MeshCollider>().isTrigger = true;
-        GameObject fireflies = Make("FireflyParticles", null, typeof(ParticleSystem));
-        GameObject finalHole = Make("FinalHoleParticles", null, typeof(ParticleSystem));
+        Light ballLight = Add<Light>("BallLight", null);
+        MeshCollider bottomPlane = Add<MeshCollider>("BottomPlane", null);
+        bottomPlane.isTrigger = true;
+        ParticleSystem fireflies = Add<ParticleSystem>("FireflyParticles", null);
+        ParticleSystem finalHole = Add<ParticleSystem>("FinalHoleParticles", null);
         GameObject snail = Particles("SnailParticles", null);
-        AudioSource menuMusic = Make("MusicMenuBg", null, typeof(AudioSource)).GetComponent<AudioSource>();
+        AudioSource menuMusic = Add<AudioSource>("MusicMenuBg", null);
         menuMusic.clip = Clip("MenuBg");
         menuMusic.loop = true;
-        AudioSource levelMusic = Make("MusicLevelBg", null, typeof(AudioSource)).GetComponent<AudioSource>();
+        AudioSource levelMusic = Add<AudioSource>("MusicLevelBg", null);
 
-        LevelUIController ui = BuildUI(ball);
+        LevelUIController ui = BuildUI();
 
         GameObject levelObject = new GameObject("LevelController");
         LevelController lc = levelObject.AddComponent<LevelController>();
         levelObject.AddComponent<AdvManager>();
         lc.ball = ball;
         lc.levelUiController = ui;
-        lc.fireflyParticles = fireflies;
-        lc.BottomPlane = bottomPlane;
-        lc.BallLight = ballLight;
-        lc.MainLight = mainLight;
-        lc.FinalHoleParticles = finalHole;
+        lc.fireflyParticles = fireflies.gameObject;
+        lc.BottomPlane = bottomPlane.gameObject;
+        lc.BallLight = ballLight.gameObject;
+        lc.MainLight = mainLight.gameObject;
+        lc.FinalHoleParticles = finalHole.gameObject;
         lc.SnailParticles = snail;
         lc.SoundBallFalling = Clip("BallFalling");
         lc.SoundBallOnPlatform = Clip("BallOnPlatform");
@@ -98,45 +100,45 @@ public static class Scenes
         lc.SoundNewBall2 = Clip("NewBall2");
         lc.MusicMenuBg = menuMusic;
         lc.MusicLevelBg = levelMusic;
-        lc.RaycastCamera = raycastCamera.GetComponent<Camera>();
+        lc.RaycastCamera = raycastCamera;
         ui.levelController = lc;
     }
 
-    static LevelUIController BuildUI(GameObject ball)
+    static LevelUIController BuildUI()
     {
-        Transform canvas = Make("Canvas", null, typeof(Canvas)).transform;
+        Transform canvas = Add<Canvas>("Canvas", null).transform;
         canvas.position = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
         LevelUIController ui = canvas.gameObject.AddComponent<LevelUIController>();
 
-        ui.TopPanel = Img("TopPanel", canvas);
+        ui.TopPanel = Add<Image>("TopPanel", canvas);
         Transform top = ui.TopPanel.transform;
         ui.labelGlobalLevel = Txt("LabelGlobalLevel", top);
         ui.labelLevel = Txt("LabelLevel", top);
         ui.labelGems = Txt("LabelGems", top);
         ui.labelGems.transform.localScale = new Vector3(2f, 2f, 2f);
         ui.levelSlider = Sld("LevelSlider", top, 0f, 1f);
-        ui.SliderBg = Img("SliderBg", ui.levelSlider.transform);
+        ui.SliderBg = Add<Image>("SliderBg", ui.levelSlider.transform);
         ui.labelSliderCur = Txt("LabelSliderCur", top);
         ui.labelSliderMax = Txt("LabelSliderMax", top);
-        ui.SnailPanel = Img("SnailPanel", top);
+        ui.SnailPanel = Add<Image>("SnailPanel", top);
         Transform snailPanel = ui.SnailPanel.transform;
         ui.SnailSlider = Sld("SnailSlider", snailPanel, 0f, Profile.SnailMax);
         ui.SnailSlider.transform.localScale = new Vector3(0.65f, 0.65f, 0.65f);
-        ui.SnailSliderBg = Img("SnailSliderBg", ui.SnailSlider.transform);
-        ui.SnailIcon = Img("SnailIcon", snailPanel);
+        ui.SnailSliderBg = Add<Image>("SnailSliderBg", ui.SnailSlider.transform);
+        ui.SnailIcon = Add<Image>("SnailIcon", snailPanel);
         ui.SnailCurrent = Txt("SnailCurrent", snailPanel);
         ui.SnailMax = Txt("SnailMax", snailPanel, Profile.SnailMax.ToString());
         ui.SnailParticles = Particles("SnailUIParticles", canvas);
         ui.SnailParticles2 = Particles("SnailParticles2", snailPanel);
 
-        ui.BottomPanel = Img("BottomPanel", canvas);
+        ui.BottomPanel = Add<Image>("BottomPanel", canvas);
         Transform bottom = ui.BottomPanel.transform;
         ui.PauseButton = Btn("PauseButton", bottom);
         ui.BallSkinsButton = Btn("BallSkinsButton", bottom);
-        ui.NewSkinImage = Img("NewSkinImage", ui.BallSkinsButton.transform);
+        ui.NewSkinImage = Add<Image>("NewSkinImage", ui.BallSkinsButton.transform);
         ui.RewardIcon = Btn("RewardIcon", bottom);
         ui.RewardTimerLabel = Txt("RewardTimerLabel", ui.RewardIcon.transform);
-        ui.RewardBall = Img("RewardBall", bottom);
+        ui.RewardBall = Add<Image>("RewardBall", bottom);
         ui.RewardBall.gameObject.SetActive(false);
         ui.RewardParticles = Particles("RewardParticles", bottom);
         ui.TutorialString = Txt("TutorialString", canvas, "Tilt the platform to roll the ball into the hole");
@@ -179,9 +181,9 @@ public static class Scenes
         menu.RemoveAdButton = Btn("RemoveAdButton", t);
         price = Txt("IAPPrice", menu.RemoveAdButton.transform);
         menu.BallSkinButton = Btn("BallSkinButton", t);
-        menu.NewSkinsImage = Img("NewSkinsImage", menu.BallSkinButton.transform);
+        menu.NewSkinsImage = Add<Image>("NewSkinsImage", menu.BallSkinButton.transform);
         menu.SettingsButton = Btn("SettingsButton", t);
-        menu.SettingsPanel = Make("SettingsPanel", t, typeof(RectTransform));
+        menu.SettingsPanel = Add<RectTransform>("SettingsPanel", t).gameObject;
         Transform panel = menu.SettingsPanel.transform;
         menu.SoundButton = Btn("SoundButton", panel);
         menu.MusicButton = Btn("MusicButton", panel);
@@ -203,20 +205,20 @@ public static class Scenes
         d.NextButton = Btn("NextButton", t);
         d.CrystalsLabel = Txt("CrystalsLabel", t);
         d.LevelCrystals = Txt("LevelCrystals", t);
-        d.CrystalRef = Img("CrystalRef", t).gameObject;
-        d.ProgressGroup = Make("ProgressGroup", t, typeof(RectTransform));
+        d.CrystalRef = Add<Image>("CrystalRef", t).gameObject;
+        d.ProgressGroup = Add<RectTransform>("ProgressGroup", t).gameObject;
         Transform group = d.ProgressGroup.transform;
         d.ProgressSlider = Sld("ProgressSlider", group, 0f, 1f);
-        d.Knob = Img("Knob", d.ProgressSlider.transform);
-        d.Ball1 = Img("Ball1", group);
-        d.Ball2 = Img("Ball2", group);
-        d.Ball3 = Img("Ball3", group);
+        d.Knob = Add<Image>("Knob", d.ProgressSlider.transform);
+        d.Ball1 = Add<Image>("Ball1", group);
+        d.Ball2 = Add<Image>("Ball2", group);
+        d.Ball3 = Add<Image>("Ball3", group);
         d.Price1 = Txt("Price1", group);
         d.Price2 = Txt("Price2", group);
         d.Price3 = Txt("Price3", group);
-        d.Point1 = Img("Point1", group);
-        d.Point2 = Img("Point2", group);
-        d.Point3 = Img("Point3", group);
+        d.Point1 = Add<Image>("Point1", group);
+        d.Point2 = Add<Image>("Point2", group);
+        d.Point3 = Add<Image>("Point3", group);
         d.NewBallParticles = Particles("NewBallParticles", t);
         d.NewBallParticles2 = Particles("NewBallParticles2", t);
         d.TargetButton = skinsButton;
@@ -232,8 +234,8 @@ public static class Scenes
         d.ContinueTimerText = Txt("ContinueTimerText", t);
         d.ContinueButton = Btn("ContinueButton", t);
         d.restartButton = Btn("RestartButton", t);
-        d.SnailIcon = Img("SnailIcon", t);
-        d.SnailGlow = Img("SnailGlow", t);
+        d.SnailIcon = Add<Image>("SnailIcon", t);
+        d.SnailGlow = Add<Image>("SnailGlow", t);
         d.SnailTilte = Txt("SnailTitle", t, "Snail bonus");
         d.SnailCounter = Txt("SnailCounter", t);
         return d;
@@ -243,13 +245,13 @@ public static class Scenes
     {
         BallSkinDialog d = Dialog<BallSkinDialog>("BallSkinDialog", canvas);
         d.CloseButton = Btn("CloseButton", d.transform);
-        d.ScrollRect = Make("ScrollRect", d.transform, typeof(ScrollRect)).GetComponent<ScrollRect>();
-        d.ContentPanel = (RectTransform)Make("ContentPanel", d.ScrollRect.transform, typeof(RectTransform)).transform;
+        d.ScrollRect = Add<ScrollRect>("ScrollRect", d.transform);
+        d.ContentPanel = Add<RectTransform>("ContentPanel", d.ScrollRect.transform);
         d.ItemsContainer = d.ContentPanel.gameObject;
         Button item = Btn("SkinItem", d.ContentPanel);
         BallSkinScrollItem template = item.gameObject.AddComponent<BallSkinScrollItem>();
-        template.FrameSprite = Img("FrameSprite", item.transform);
-        template.Crystal = Img("Crystal", item.transform);
+        template.FrameSprite = Add<Image>("FrameSprite", item.transform);
+        template.Crystal = Add<Image>("Crystal", item.transform);
         template.PriceLabel = Txt("PriceLabel", item.transform);
         template.BallSkinDialog = d;
         d.ItemTemplate = template;
@@ -258,11 +260,10 @@ public static class Scenes
 
     static void BuildWheel()
     {
-        Make("Main Camera", null, typeof(Camera)).transform.position = new Vector3(0f, 0f, -5f);
-        GameObject wheel = Make("Wheel", null, typeof(Rigidbody), typeof(MeshRenderer));
-        wheel.GetComponent<Rigidbody>().useGravity = false;
+        Add<Camera>("Main Camera", null).transform.position = new Vector3(0f, 0f, -5f);
+        GameObject wheel = Model("Wheel", null);
+        wheel.AddComponent<Rigidbody>().useGravity = false;
         MeshRenderer renderer = wheel.GetComponent<MeshRenderer>();
-        renderer.material = new Material(Shader.Find("Standard")) { name = "WheelMaterial" };
         ExampleWheelController controller = wheel.AddComponent<ExampleWheelController>();
         controller.acceleration = 10f;
         controller.motionVectorRenderer = renderer;
@@ -272,67 +273,63 @@ public static class Scenes
     static GameObject BuildPlatform()
     {
         GameObject root = new GameObject("Platform");
-        Part("Platform", root, Vector3.zero, typeof(MeshRenderer), typeof(MeshCollider));
-        Part("StartTrigger", root, new Vector3(0f, 0.5f, 0f), typeof(MeshRenderer), typeof(MeshCollider));
-        Part("FinishTrigger", root, new Vector3(2.5f, -0.5f, 2.5f), typeof(MeshCollider));
-        Part("ShadowPlane", root, new Vector3(0f, -0.05f, 0f), typeof(MeshRenderer));
-        Part("ShadowTrigger", root, new Vector3(2.5f, -3f, 2.5f), typeof(MeshCollider));
-        Part("FinalParticles", root, new Vector3(2.5f, -0.5f, 2.5f));
-        Part("BonusPoint", root, new Vector3(-1.5f, 0.5f, 1f), typeof(MeshRenderer));
-        Part("BoxPoint", root, new Vector3(1.5f, 0.5f, -1.5f), typeof(MeshRenderer));
-        Part("Dynamic_1", root, new Vector3(0f, 0.3f, -2.5f), typeof(MeshRenderer), typeof(MeshCollider));
+        Part("Platform", root, Vector3.zero, true, true);
+        Part("StartTrigger", root, new Vector3(0f, 0.5f, 0f), true, true);
+        Part("FinishTrigger", root, new Vector3(2.5f, -0.5f, 2.5f), false, true);
+        Part("ShadowPlane", root, new Vector3(0f, -0.05f, 0f), true, false);
+        Part("ShadowTrigger", root, new Vector3(2.5f, -3f, 2.5f), false, true);
+        Part("FinalParticles", root, new Vector3(2.5f, -0.5f, 2.5f), false, false);
+        Part("BonusPoint", root, new Vector3(-1.5f, 0.5f, 1f), true, false);
+        Part("BoxPoint", root, new Vector3(1.5f, 0.5f, -1.5f), true, false);
+        Part("Dynamic_1", root, new Vector3(0f, 0.3f, -2.5f), true, true);
         root.AddComponent<PlatformController>();
         return root;
     }
 
-    static void Part(string name, GameObject root, Vector3 position, params Type[] components)
+    static void Part(string name, GameObject root, Vector3 position, bool renderer, bool collider)
     {
-        GameObject go = Make(name, root.transform, components);
+        GameObject go = renderer ? Model(name, root.transform) : Make(name, root.transform);
         go.transform.localPosition = position;
-        MeshCollider collider = go.GetComponent<MeshCollider>();
-        if (collider != null && name.EndsWith("Trigger"))
+        if (collider)
         {
-            collider.convex = true;
-            collider.isTrigger = true;
+            go.AddComponent<MeshCollider>().isTrigger = name.EndsWith("Trigger");
         }
     }
 
     static GameObject Particles(string name, Transform parent)
     {
-        GameObject go = Make(name, parent, typeof(ParticleSystem));
+        GameObject go = Add<ParticleSystem>(name, parent).gameObject;
         go.SetActive(false);
         return go;
     }
 
     static GameObject Model(string name, Transform parent)
     {
-        GameObject go = Make(name, parent, typeof(MeshRenderer));
-        go.GetComponent<MeshRenderer>().material = new Material(Shader.Find("Standard")) { name = name };
+        GameObject go = Make(name, parent);
+        go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard")) { name = name };
         return go;
     }
 
-    // Scene sounds from Resources/Sfx when present, else a silent stand-in clip of that name.
     static AudioClip Clip(string name)
     {
-        AudioClip clip = Resources.Load<AudioClip>("Sfx/" + name);
-        if (clip == null)
-        {
-            clip = UnityEngine.Object.Instantiate(Resources.Load<AudioClip>("Sfx/LevelBg_1"));
-            clip.name = name;
-        }
-        return clip;
+        return Resources.Load<AudioClip>("Sfx/" + name);
     }
 
     static T Dialog<T>(string name, Transform canvas) where T : MonoBehaviour
     {
-        GameObject go = Make(name, canvas, typeof(Image), typeof(T));
+        GameObject go = Add<Image>(name, canvas).gameObject;
         go.SetActive(false);
-        return go.GetComponent<T>();
+        return go.AddComponent<T>();
     }
 
-    static GameObject Make(string name, Transform parent, params Type[] components)
+    static T Add<T>(string name, Transform parent) where T : Component
     {
-        GameObject go = new GameObject(name, components);
+        return Make(name, parent).AddComponent<T>();
+    }
+
+    static GameObject Make(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
         if (parent != null)
         {
             go.transform.SetParent(parent, false);
@@ -340,26 +337,21 @@ public static class Scenes
         return go;
     }
 
-    static Image Img(string name, Transform parent)
-    {
-        return Make(name, parent, typeof(Image)).GetComponent<Image>();
-    }
-
     static Text Txt(string name, Transform parent, string text = "")
     {
-        Text t = Make(name, parent, typeof(Text)).GetComponent<Text>();
+        Text t = Add<Text>(name, parent);
         t.text = text;
         return t;
     }
 
     static Button Btn(string name, Transform parent)
     {
-        return Make(name, parent, typeof(Image), typeof(Button)).GetComponent<Button>();
+        return Add<Image>(name, parent).gameObject.AddComponent<Button>();
     }
 
     static Slider Sld(string name, Transform parent, float min, float max)
     {
-        Slider s = Make(name, parent, typeof(Slider)).GetComponent<Slider>();
+        Slider s = Add<Slider>(name, parent);
         s.minValue = min;
         s.maxValue = max;
         return s;

@@ -90,17 +90,13 @@ namespace UnityEngine
             mRoutine = routine;
         }
 
-        // Runs the routine to its next yield once what it waits for is over: null waits one
-        // frame, an AsyncOperation until it is done, a Coroutine until it ends.
+        // The routine runs on to its next yield once what it waits for is over: null (or anything
+        // else) waits one frame, an AsyncOperation until it is done.
         internal bool Ready()
         {
             if (mWait is AsyncOperation)
             {
                 return ((AsyncOperation)mWait).isDone;
-            }
-            if (mWait is Coroutine)
-            {
-                return ((Coroutine)mWait).mDone;
             }
             return Time.frameCount > mWaitFrame;
         }

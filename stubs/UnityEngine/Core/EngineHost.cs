@@ -12,42 +12,42 @@ namespace UnityEngine
         public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string DataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
 
-        static readonly Dictionary<string, Action> sScenes = new Dictionary<string, Action>();
-        static readonly Dictionary<string, Func<GameObject>> sPrefabs = new Dictionary<string, Func<GameObject>>();
-        static readonly Dictionary<string, GameObject> sPrefabAssets = new Dictionary<string, GameObject>();
-        static readonly List<GameObject> sObjects = new List<GameObject>();
-        static readonly List<MonoBehaviour> sBehaviours = new List<MonoBehaviour>();
-        static readonly List<MonoBehaviour> sPendingAwake = new List<MonoBehaviour>();
-        static readonly List<Coroutine> sCoroutines = new List<Coroutine>();
-        static readonly List<KeyValuePair<Object, int>> sDelayed = new List<KeyValuePair<Object, int>>();
-        static readonly List<AsyncOperation> sLoads = new List<AsyncOperation>();
-        static readonly Stack<bool> sBuilds = new Stack<bool>();
-        static readonly Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
-        static bool sBuildingAsset;
+        static readonly Dictionary<string, Action> mScenes = new Dictionary<string, Action>();
+        static readonly Dictionary<string, Func<GameObject>> mPrefabs = new Dictionary<string, Func<GameObject>>();
+        static readonly Dictionary<string, GameObject> mPrefabAssets = new Dictionary<string, GameObject>();
+        static readonly List<GameObject> mObjects = new List<GameObject>();
+        static readonly List<MonoBehaviour> mBehaviours = new List<MonoBehaviour>();
+        static readonly List<MonoBehaviour> mPendingAwake = new List<MonoBehaviour>();
+        static readonly List<Coroutine> mCoroutines = new List<Coroutine>();
+        static readonly List<KeyValuePair<Object, int>> mDelayed = new List<KeyValuePair<Object, int>>();
+        static readonly List<AsyncOperation> mLoads = new List<AsyncOperation>();
+        static readonly Stack<bool> mBuilds = new Stack<bool>();
+        static readonly Dictionary<string, MethodInfo> mMethods = new Dictionary<string, MethodInfo>();
+        static bool mBuildingAsset;
 
         internal static event Action Frame;
         internal static event Action Resetting;
 
         public static void RegisterScene(string name, Action build)
         {
-            sScenes[name] = build;
+            mScenes[name] = build;
         }
 
         public static void RegisterPrefab(string path, Func<GameObject> build)
         {
-            sPrefabs[path] = build;
-            sPrefabAssets.Remove(path);
+            mPrefabs[path] = build;
+            mPrefabAssets.Remove(path);
         }
 
         public static IEnumerable<GameObject> SceneObjects
         {
-            get { return sObjects.FindAll(go => !go.mDestroyed); }
+            get { return mObjects.FindAll(go => !go.mDestroyed); }
         }
 
         public static void LoadScene(string name)
         {
             CheckScene(name);
-            foreach (GameObject go in sObjects.ToArray())
+            foreach (GameObject go in mObjects.ToArray())
             {
                 if (go.mTransform.mParent == null && !go.mKeep)
                 {
@@ -88,7 +88,7 @@ namespace UnityEngine
 
         public static void Broadcast(string method, object arg)
         {
-            foreach (MonoBehaviour b in sBehaviours.ToArray())
+            foreach (MonoBehaviour b in mBehaviours.ToArray())
             {
                 if (!b.mDestroyed && b.mGameObject.activeInHierarchy)
                 {
@@ -104,30 +104,30 @@ namespace UnityEngine
 
         public static void SetMouse(bool pressed, Vector3 position)
         {
-            Input.sMouseHeld = pressed;
-            Input.sMousePosition = position;
+            Input.mMouseHeld = pressed;
+            Input.mMousePosition = position;
         }
 
         public static void Reset()
         {
-            foreach (GameObject go in sObjects.ToArray())
+            foreach (GameObject go in mObjects.ToArray())
             {
                 go.DestroyNow();
             }
-            foreach (GameObject go in sPrefabAssets.Values)
+            foreach (GameObject go in mPrefabAssets.Values)
             {
                 go.DestroyNow();
             }
-            sPrefabAssets.Clear();
-            sObjects.Clear();
-            sBehaviours.Clear();
-            sPendingAwake.Clear();
-            sCoroutines.Clear();
-            sDelayed.Clear();
-            sLoads.Clear();
-            sBuilds.Clear();
-            sBuildingAsset = false;
-            Time.sFrame = 0;
+            mPrefabAssets.Clear();
+            mObjects.Clear();
+            mBehaviours.Clear();
+            mPendingAwake.Clear();
+            mCoroutines.Clear();
+            mDelayed.Clear();
+            mLoads.Clear();
+            mBuilds.Clear();
+            mBuildingAsset = false;
+            Time.mFrame = 0;
             Input.Reset();
             Application.targetFrameRate = -1;
             Resources.Clear();
@@ -139,42 +139,35 @@ namespace UnityEngine
 
         static void Step()
         {
-            Time.sFrame++;
+            Time.mFrame++;
             Input.BeginFrame();
-            foreach (AsyncOperation op in sLoads.ToArray())
+            foreach (AsyncOperation op in mLoads.ToArray())
             {
                 if (op.allowSceneActivation)
                 {
-                    sLoads.Remove(op);
-                    if (op.mMode == SceneManagement.LoadSceneMode.Single)
-                    {
-                        LoadScene(op.mScene);
-                    }
-                    else
-                    {
-                        BuildScene(op.mScene);
-                    }
+                    mLoads.Remove(op);
+                    LoadScene(op.mScene);
                     op.mDone = true;
                 }
             }
             WakeAll();
-            for (int i = 0; i < sBehaviours.Count; i++)
+            for (int i = 0; i < mBehaviours.Count; i++)
             {
-                MonoBehaviour b = sBehaviours[i];
+                MonoBehaviour b = mBehaviours[i];
                 if (b.mAwoken && !b.mStarted && Runs(b))
                 {
                     b.mStarted = true;
                     Call(b, "Start", null, false);
                 }
             }
-            foreach (MonoBehaviour b in sBehaviours.ToArray())
+            foreach (MonoBehaviour b in mBehaviours.ToArray())
             {
                 if (b.mStarted && Runs(b))
                 {
                     Call(b, "Update", null, false);
                 }
             }
-            foreach (Coroutine c in sCoroutines.ToArray())
+            foreach (Coroutine c in mCoroutines.ToArray())
             {
                 if (c.mOwner == null || !c.mOwner.gameObject.activeInHierarchy)
                 {
@@ -185,24 +178,18 @@ namespace UnityEngine
                     c.Step();
                 }
             }
-            sCoroutines.RemoveAll(c => c.mDone);
+            mCoroutines.RemoveAll(c => c.mDone);
             if (Frame != null)
             {
                 Frame();
             }
-            List<Object> due = new List<Object>();
-            sDelayed.RemoveAll(d => d.Value <= Time.sFrame && Due(due, d.Key));
-            foreach (Object o in due)
+            List<KeyValuePair<Object, int>> due = mDelayed.FindAll(d => d.Value <= Time.mFrame);
+            mDelayed.RemoveAll(d => d.Value <= Time.mFrame);
+            foreach (KeyValuePair<Object, int> d in due)
             {
-                Object.Destroy(o);
+                Object.Destroy(d.Key);
             }
             Prune();
-        }
-
-        static bool Due(List<Object> due, Object o)
-        {
-            due.Add(o);
-            return true;
         }
 
         static bool Runs(MonoBehaviour b)
@@ -212,14 +199,14 @@ namespace UnityEngine
 
         static void Prune()
         {
-            sObjects.RemoveAll(go => go.mDestroyed);
-            sBehaviours.RemoveAll(b => b.mDestroyed);
-            sPendingAwake.RemoveAll(b => b.mDestroyed);
+            mObjects.RemoveAll(go => go.mDestroyed);
+            mBehaviours.RemoveAll(b => b.mDestroyed);
+            mPendingAwake.RemoveAll(b => b.mDestroyed);
         }
 
         static void CheckScene(string name)
         {
-            if (!sScenes.ContainsKey(name))
+            if (!mScenes.ContainsKey(name))
             {
                 throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been registered.");
             }
@@ -230,7 +217,7 @@ namespace UnityEngine
             BeginBuild(false);
             try
             {
-                sScenes[name]();
+                mScenes[name]();
             }
             finally
             {
@@ -241,18 +228,18 @@ namespace UnityEngine
         internal static void QueueLoad(AsyncOperation op)
         {
             CheckScene(op.mScene);
-            sLoads.Add(op);
+            mLoads.Add(op);
         }
 
         internal static GameObject GetPrefab(string path)
         {
             GameObject asset;
             Func<GameObject> build;
-            if (sPrefabAssets.TryGetValue(path, out asset))
+            if (mPrefabAssets.TryGetValue(path, out asset))
             {
                 return asset;
             }
-            if (!sPrefabs.TryGetValue(path, out build))
+            if (!mPrefabs.TryGetValue(path, out build))
             {
                 return null;
             }
@@ -266,7 +253,7 @@ namespace UnityEngine
                 EndBuild();
             }
             asset.name = path.Substring(path.LastIndexOf('/') + 1);
-            sPrefabAssets[path] = asset;
+            mPrefabAssets[path] = asset;
             return asset;
         }
 
@@ -274,52 +261,52 @@ namespace UnityEngine
         // made inside a prefab build are assets, outside the scene.
         internal static void BeginBuild(bool asset)
         {
-            sBuilds.Push(sBuildingAsset);
-            sBuildingAsset = sBuildingAsset || asset;
+            mBuilds.Push(mBuildingAsset);
+            mBuildingAsset = mBuildingAsset || asset;
         }
 
         internal static void EndBuild()
         {
-            sBuildingAsset = sBuilds.Pop();
+            mBuildingAsset = mBuilds.Pop();
             WakeAll();
         }
 
         internal static bool AddObject(GameObject go)
         {
-            if (!sBuildingAsset)
+            if (!mBuildingAsset)
             {
-                sObjects.Add(go);
+                mObjects.Add(go);
             }
-            return !sBuildingAsset;
+            return !mBuildingAsset;
         }
 
         internal static void Register(Component c)
         {
             if (c is MonoBehaviour && c.mGameObject.mLive)
             {
-                sBehaviours.Add((MonoBehaviour)c);
-                sPendingAwake.Add((MonoBehaviour)c);
+                mBehaviours.Add((MonoBehaviour)c);
+                mPendingAwake.Add((MonoBehaviour)c);
             }
         }
 
         // Awake for each waiting behaviour whose object is active, in creation order.
         internal static void WakeAll()
         {
-            if (sBuilds.Count > 0)
+            if (mBuilds.Count > 0)
             {
                 return;
             }
-            for (int i = 0; i < sPendingAwake.Count; i++)
+            for (int i = 0; i < mPendingAwake.Count; i++)
             {
-                MonoBehaviour b = sPendingAwake[i];
+                MonoBehaviour b = mPendingAwake[i];
                 if (b.mDestroyed)
                 {
-                    sPendingAwake.RemoveAt(i);
+                    mPendingAwake.RemoveAt(i);
                     i--;
                 }
                 else if (b.mGameObject.activeInHierarchy)
                 {
-                    sPendingAwake.RemoveAt(i);
+                    mPendingAwake.RemoveAt(i);
                     b.mAwoken = true;
                     Call(b, "Awake", null, false);
                     i = -1;
@@ -329,12 +316,12 @@ namespace UnityEngine
 
         internal static void AddCoroutine(Coroutine c)
         {
-            sCoroutines.Add(c);
+            mCoroutines.Add(c);
         }
 
         internal static void DestroyLater(Object obj, float seconds)
         {
-            sDelayed.Add(new KeyValuePair<Object, int>(obj, Time.sFrame + (int)Math.Ceiling(seconds * 60.0 - 0.001)));
+            mDelayed.Add(new KeyValuePair<Object, int>(obj, Time.mFrame + (int)Math.Ceiling(seconds * 60.0 - 0.001)));
         }
 
         // Calls a method by name on the behaviour, private ones too; with an argument, a
@@ -353,7 +340,7 @@ namespace UnityEngine
         {
             string key = type.AssemblyQualifiedName + ":" + name + ":" + parameters;
             MethodInfo found;
-            if (sMethods.TryGetValue(key, out found))
+            if (mMethods.TryGetValue(key, out found))
             {
                 return found;
             }
@@ -368,7 +355,7 @@ namespace UnityEngine
                     }
                 }
             }
-            sMethods[key] = found;
+            mMethods[key] = found;
             return found;
         }
     }

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        static readonly JsonSerializerSettings sSettings = new JsonSerializerSettings
+        static readonly JsonSerializerSettings mSettings = new JsonSerializerSettings
         {
             ContractResolver = new FieldResolver(),
             ObjectCreationHandling = ObjectCreationHandling.Replace
@@ -19,17 +19,17 @@ namespace UnityEngine
 
         public static string ToJson(object obj)
         {
-            return obj == null ? string.Empty : JsonConvert.SerializeObject(obj, sSettings);
+            return obj == null ? string.Empty : JsonConvert.SerializeObject(obj, mSettings);
         }
 
         public static T FromJson<T>(string json)
         {
-            return string.IsNullOrEmpty(json) ? default(T) : JsonConvert.DeserializeObject<T>(json, sSettings);
+            return string.IsNullOrEmpty(json) ? default(T) : JsonConvert.DeserializeObject<T>(json, mSettings);
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
-            JsonConvert.PopulateObject(json, objectToOverwrite, sSettings);
+            JsonConvert.PopulateObject(json, objectToOverwrite, mSettings);
         }
 
         static bool Serializable(Type t)
@@ -50,7 +50,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            return (t.Attributes & TypeAttributes.Serializable) != 0 || (t.IsValueType && t.Namespace == "UnityEngine");
+            return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace == "UnityEngine");
         }
 
         sealed class FieldResolver : DefaultContractResolver
@@ -67,7 +67,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                     {
-                        if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly && Serializable(f.FieldType))
+                        if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && Serializable(f.FieldType))
                         {
                             members.Add(f);
                         }

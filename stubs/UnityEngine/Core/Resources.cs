@@ -24,11 +24,11 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly string[] sExtensions = { ".txt", ".mat", ".physicMaterial", ".png", ".wav" };
+        static readonly string[] mExtensions = { ".txt", ".mat", ".physicMaterial", ".png", ".wav" };
         // Loaded assets stay the same objects while anything holds them; UnloadUnusedAssets lets
         // go of the ones nothing else holds.
-        static readonly Dictionary<string, WeakReference<Object>> sCache = new Dictionary<string, WeakReference<Object>>();
-        static readonly HashSet<Object> sLoaded = new HashSet<Object>(ReferenceEqualityComparer.Instance);
+        static readonly Dictionary<string, WeakReference<Object>> mCache = new Dictionary<string, WeakReference<Object>>();
+        static readonly HashSet<Object> mLoaded = new HashSet<Object>(ReferenceEqualityComparer.Instance);
 
         public static Object Load(string path)
         {
@@ -51,7 +51,7 @@ namespace UnityEngine
                 }
             }
             string file = Path.Combine(EngineHost.ResourcesPath, path);
-            foreach (string ext in sExtensions)
+            foreach (string ext in mExtensions)
             {
                 Type made = AssetType(ext, type);
                 if (File.Exists(file + ext) && type.IsAssignableFrom(made))
@@ -83,9 +83,9 @@ namespace UnityEngine
         {
             WeakReference<Object> weak;
             Object asset;
-            if (sCache.TryGetValue(key, out weak) && weak.TryGetTarget(out asset) && !asset.mDestroyed)
+            if (mCache.TryGetValue(key, out weak) && weak.TryGetTarget(out asset) && !asset.mDestroyed)
             {
-                sLoaded.Add(asset);
+                mLoaded.Add(asset);
                 return asset;
             }
             string name = Path.GetFileNameWithoutExtension(file);
@@ -115,36 +115,36 @@ namespace UnityEngine
                 asset = AudioClip.FromWav(File.ReadAllBytes(file));
             }
             asset.name = name;
-            sCache[key] = new WeakReference<Object>(asset);
-            sLoaded.Add(asset);
+            mCache[key] = new WeakReference<Object>(asset);
+            mLoaded.Add(asset);
             return asset;
         }
 
         public static AsyncOperation UnloadUnusedAssets()
         {
-            sLoaded.Clear();
-            AsyncOperation op = new AsyncOperation(null, SceneManagement.LoadSceneMode.Single);
+            mLoaded.Clear();
+            AsyncOperation op = new AsyncOperation(null);
             op.mDone = true;
             return op;
         }
 
         public static void UnloadAsset(Object assetToUnload)
         {
-            sLoaded.Remove(assetToUnload);
-            foreach (KeyValuePair<string, WeakReference<Object>> entry in new List<KeyValuePair<string, WeakReference<Object>>>(sCache))
+            mLoaded.Remove(assetToUnload);
+            foreach (KeyValuePair<string, WeakReference<Object>> entry in new List<KeyValuePair<string, WeakReference<Object>>>(mCache))
             {
                 Object asset;
                 if (entry.Value.TryGetTarget(out asset) && ReferenceEquals(asset, assetToUnload))
                 {
-                    sCache.Remove(entry.Key);
+                    mCache.Remove(entry.Key);
                 }
             }
         }
 
         internal static void Clear()
         {
-            sCache.Clear();
-            sLoaded.Clear();
+            mCache.Clear();
+            mLoaded.Clear();
         }
     }
 }

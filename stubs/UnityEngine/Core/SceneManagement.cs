@@ -7,13 +7,11 @@ namespace UnityEngine
     public class AsyncOperation
     {
         internal string mScene;
-        internal SceneManagement.LoadSceneMode mMode;
         internal bool mDone;
 
-        internal AsyncOperation(string scene, SceneManagement.LoadSceneMode mode)
+        internal AsyncOperation(string scene)
         {
             mScene = scene;
-            mMode = mode;
         }
 
         public bool allowSceneActivation { get; set; } = true;
@@ -34,15 +32,14 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
     public static class SceneManager
     {
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            AsyncOperation op = new AsyncOperation(sceneName, mode);
+            AsyncOperation op = new AsyncOperation(sceneName);
             EngineHost.QueueLoad(op);
             return op;
         }

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static int sFrame;
+        internal static int mFrame;
 
         public static float deltaTime
         {
@@ -17,17 +17,12 @@ namespace UnityEngine
 
         public static float time
         {
-            get { return (float)(sFrame / 60.0); }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return time; }
+            get { return (float)(mFrame / 60.0); }
         }
 
         public static int frameCount
         {
-            get { return sFrame; }
+            get { return mFrame; }
         }
     }
 
@@ -44,83 +39,83 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> sHeld = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> sPrevious = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> sDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> sUp = new HashSet<KeyCode>();
-        internal static bool sMouseHeld;
-        internal static Vector3 sMousePosition;
+        static readonly HashSet<KeyCode> mHeld = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> mPrevious = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> mDown = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> mUp = new HashSet<KeyCode>();
+        internal static bool mMouseHeld;
+        internal static Vector3 mMousePosition;
 
         public static bool multiTouchEnabled { get; set; } = true;
 
         public static Vector3 mousePosition
         {
-            get { return sMousePosition; }
+            get { return mMousePosition; }
         }
 
         public static bool GetKey(KeyCode key)
         {
-            return sHeld.Contains(key);
+            return mHeld.Contains(key);
         }
 
         // True only in the first frame after the key became held.
         public static bool GetKeyDown(KeyCode key)
         {
-            return sDown.Contains(key);
+            return mDown.Contains(key);
         }
 
         public static bool GetKeyUp(KeyCode key)
         {
-            return sUp.Contains(key);
+            return mUp.Contains(key);
         }
 
         public static bool GetMouseButton(int button)
         {
-            return button == 0 && sMouseHeld;
+            return button == 0 && mMouseHeld;
         }
 
         internal static void SetKey(KeyCode key, bool held)
         {
             if (held)
             {
-                sHeld.Add(key);
+                mHeld.Add(key);
             }
             else
             {
-                sHeld.Remove(key);
+                mHeld.Remove(key);
             }
         }
 
         internal static void BeginFrame()
         {
-            sDown.Clear();
-            sUp.Clear();
-            foreach (KeyCode k in sHeld)
+            mDown.Clear();
+            mUp.Clear();
+            foreach (KeyCode k in mHeld)
             {
-                if (!sPrevious.Contains(k))
+                if (!mPrevious.Contains(k))
                 {
-                    sDown.Add(k);
+                    mDown.Add(k);
                 }
             }
-            foreach (KeyCode k in sPrevious)
+            foreach (KeyCode k in mPrevious)
             {
-                if (!sHeld.Contains(k))
+                if (!mHeld.Contains(k))
                 {
-                    sUp.Add(k);
+                    mUp.Add(k);
                 }
             }
-            sPrevious.Clear();
-            sPrevious.UnionWith(sHeld);
+            mPrevious.Clear();
+            mPrevious.UnionWith(mHeld);
         }
 
         internal static void Reset()
         {
-            sHeld.Clear();
-            sPrevious.Clear();
-            sDown.Clear();
-            sUp.Clear();
-            sMouseHeld = false;
-            sMousePosition = Vector3.zero;
+            mHeld.Clear();
+            mPrevious.Clear();
+            mDown.Clear();
+            mUp.Clear();
+            mMouseHeld = false;
+            mMousePosition = Vector3.zero;
             multiTouchEnabled = true;
         }
     }
@@ -139,7 +134,7 @@ namespace UnityEngine
 
         public static string identifier
         {
-            get { return "com.example.tiltgame"; }
+            get { return "com.example.game"; }
         }
 
         public static RuntimePlatform platform

@@ -120,12 +120,12 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); }
         }
 
-        public Vector3 TransformPoint(Vector3 point)
+        internal Vector3 TransformPoint(Vector3 point)
         {
             Vector3 p = mLocalPosition + mLocalRotation * Vector3.Scale(mLocalScale, point);
             return mParent == null ? p : mParent.TransformPoint(p);
@@ -152,25 +152,14 @@ namespace UnityEngine
 
         public Transform Find(string n)
         {
-            Transform current = this;
-            foreach (string part in n.Split('/'))
+            foreach (Transform child in mChildren)
             {
-                Transform found = null;
-                foreach (Transform child in current.mChildren)
+                if (child.mGameObject.mName == n)
                 {
-                    if (child.mGameObject.mName == part)
-                    {
-                        found = child;
-                        break;
-                    }
+                    return child;
                 }
-                if (found == null)
-                {
-                    return null;
-                }
-                current = found;
             }
-            return current;
+            return null;
         }
 
         // By index, so children added while enumerating are visited too, as in the engine.
