@@ -16,9 +16,13 @@ public class BallController : MonoBehaviour
     Color mDefaultColor;
     bool mWasStartTriggered;
     /// <summary>
-    /// Latch so finish, shadow and bottom hits report once. Only a new StartTrigger re-arms it.
+    /// Latch so finish and bottom hits report once. Only a new StartTrigger re-arms it.
     /// </summary>
     bool mTriggerFired;
+    /// <summary>
+    /// The shadow hit's own latch: it comes after the finish hit, so the shared one would block it.
+    /// </summary>
+    bool mShadowFired;
 
     // Use this for initialization
     void Start()
@@ -84,9 +88,9 @@ public class BallController : MonoBehaviour
             mLevelController.LevelFinishedTrigger();
         }
 
-        if (other.name == "ShadowTrigger" && !mTriggerFired)
+        if (other.name == "ShadowTrigger" && !mShadowFired)
         {
-            mTriggerFired = true;
+            mShadowFired = true;
             mLevelController.ShadowTrigger();
         }
         else if (other.name == "StartTrigger")
@@ -96,6 +100,7 @@ public class BallController : MonoBehaviour
             if (!mWasStartTriggered)
             {
                 mTriggerFired = false;
+                mShadowFired = false;
                 mLevelController.LevelStartedTrigger();
                 mRigidBody.velocity = new Vector3(0.0f, 0.0f, 0.0f);
                 mRigidBody.angularVelocity = Vector3.zero;
