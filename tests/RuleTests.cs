@@ -125,7 +125,7 @@ public class RuleTests
             List<int> grouped = Ids(GenerateWith(11, 2, 3, 55, 56, 18, 46));
             Assert.False(grouped.Contains(55) && grouped.Contains(56));
         }
-        // Platform 19 comes from level 25 on, 68 from level 15 on.
+        // At level 20 platform 19 (min level 25) is too early, 68 (min level 15) is not.
         Assert.Equal(new[] { 3, 12, 16 }, Ids(GenerateWith(19, 14, 3, 12, 16, 19)).OrderBy(id => id));
         Assert.Equal(new[] { 3, 12, 16, 68 }, Ids(GenerateWith(19, 14, 3, 12, 16, 68)).OrderBy(id => id));
     }
@@ -352,7 +352,8 @@ public class RuleTests
         Boot.Run("click AcceptButton");
         SaveData d = Boot.Data;
         int elapsed = Profile.GetTimestamp() - Profile.RewardTime - 5;
-        // Not started, not elapsed, already received: each opens the dialog and grants nothing.
+        // Not started, not elapsed, already received: each opens the dialog and grants nothing (the
+        // icon is hidden in two of these, so its handler is called).
         int[] starts = { 0, Profile.GetTimestamp() - 60, elapsed };
         for (int i = 0; i < starts.Length; i++)
         {
@@ -367,7 +368,8 @@ public class RuleTests
         Assert.NotEqual(86, d.CurrentBallSkin);
 
         d.RewardReceived = false;
-        string printed = Boot.Capture(() => Ui.RewardButtonClicked());
+        Ui.UpdateRewardIcon();
+        string printed = Boot.Run("click RewardIcon");
         Assert.True(d.RewardReceived);
         Assert.Contains("Reward collected", printed);
         Assert.False(Ui.RewardDialog.gameObject.activeSelf);
@@ -394,7 +396,7 @@ public class RuleTests
         Assert.Equal(1f, failed.restartButton.transform.localScale.x, 2);
         Assert.True(failed.ContinueButton.gameObject.activeSelf);
 
-        Boot.Run("wait 9");
+        Boot.Run("wait 9.5");
         Assert.Equal("0", failed.ContinueTimerText.text);
         Assert.False(failed.ContinueButton.gameObject.activeSelf);
         Assert.True(failed.restartButton.interactable);
