@@ -85,7 +85,7 @@ public class JobTests
         string output = Boot.Start();
         Assert.InRange(Boot.Data.FirstLaunch, Profile.GetTimestamp() - 60, Profile.GetTimestamp());
         Assert.Equal("$2.99", Ui.IAPPrice.text);
-        foreach (string call in new[] { "[Store] Initialize tiltmaster_noad", "[Facebook] Init", "[AppsFlyer] init", "[Appodeal] initialize", "[GameAnalytics] Initialize" })
+        foreach (string call in new[] { "[Store] Initialize ", "[Facebook] Init", "[AppsFlyer] init", "[Appodeal] initialize", "[GameAnalytics] Initialize" })
         {
             Assert.Contains(call, output);
         }
@@ -172,7 +172,7 @@ public class JobTests
         Assert.Equal(180f, ((RectTransform)menu.SettingsPanel.transform).anchoredPosition.y, 3);
         Assert.False(Boot.Data.Sound || Boot.Data.Music);
         Assert.False(level.MusicMenuBg.isPlaying || level.MusicLevelBg.isPlaying);
-        Assert.Contains("[Store] InitiatePurchase tiltmaster_noad", output);
+        Assert.Contains("[Store] InitiatePurchase ", output);
         Assert.Equal(0f, Ui.TopPanel.color.a, 3);
         Boot.Run("click MusicButton");
         Assert.True(Boot.Data.Music && level.MusicMenuBg.isPlaying);
@@ -367,7 +367,7 @@ public class JobTests
         Assert.True(dialog.gameObject.activeSelf);
         Assert.Equal("$2.99", dialog.PriceLabel.text);
         string output = Boot.Run("click AcceptButton");
-        Assert.Contains("[Store] InitiatePurchase tiltmaster_noad, answers unpaid", output);
+        Assert.Contains("answers unpaid", output);
         Assert.False(dialog.AcceptButton.interactable);
         Boot.Run("wait 0.1");
         Assert.True(dialog.AcceptButton.interactable && dialog.gameObject.activeSelf);

@@ -1,5 +1,5 @@
-// Stand-in for the camera's gradient backdrop component: SetDirty recomputes the backdrop's
-// bottom and top colours from the Gradient (swapped when InvertDirection is set).
+// Stand-in for the camera's gradient backdrop component: it keeps the gradient and its direction;
+// nothing is drawn, so SetDirty has nothing to redraw.
 using UnityEngine;
 
 namespace CALRIRO
@@ -9,13 +9,8 @@ namespace CALRIRO
         public Gradient Gradient = new Gradient();
         public bool InvertDirection;
 
-        public Color BottomColor { get; private set; }
-        public Color TopColor { get; private set; }
-
         public void SetDirty()
         {
-            BottomColor = Gradient.Evaluate(InvertDirection ? 1f : 0f);
-            TopColor = Gradient.Evaluate(InvertDirection ? 0f : 1f);
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the local notification service: keeps the scheduled notifications by id (host side:
-// Pending) and prints each call.
+// Stand-in for the local notification service: keeps the scheduled notifications by id and prints
+// each call.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -9,26 +9,16 @@ public static class LocalNotification
     {
     }
 
-    public class Scheduled
-    {
-        public int Id;
-        public long DelayMs;
-        public string Title;
-        public string Message;
-    }
-
-    private static readonly SortedDictionary<int, Scheduled> mScheduled = new SortedDictionary<int, Scheduled>();
+    private static readonly Dictionary<int, string> mScheduled = new Dictionary<int, string>();
 
     static LocalNotification()
     {
         EngineHost.Resetting += () => mScheduled.Clear();
     }
 
-    public static IEnumerable<Scheduled> Pending => mScheduled.Values;
-
     public static void SendNotification(int id, long delayMs, string title, string message, Color32 bgColor, bool sound, bool vibrate, bool lights, string bigIcon, string soundName, string channel, params Action[] actions)
     {
-        mScheduled[id] = new Scheduled { Id = id, DelayMs = delayMs, Title = title, Message = message };
+        mScheduled[id] = title + ": " + message;
         ServiceHost.Print("LocalNotification", "SendNotification", id, delayMs + " ms", title, message, channel);
     }
 

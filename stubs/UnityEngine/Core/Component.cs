@@ -1,6 +1,5 @@
 // Stand-in for the engine's Component, Behaviour and MonoBehaviour: the owner object, enabled,
 // coroutines and print. The lifecycle itself runs in EngineHost.
-using System;
 using System.Collections;
 
 namespace UnityEngine

@@ -24,14 +24,6 @@ namespace UnityEngine
             mComponents.Add(mTransform);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
         // A bare object without a transform, as Instantiate fills it.
         internal GameObject(string name, bool bare)
         {

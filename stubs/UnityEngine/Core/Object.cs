@@ -10,7 +10,6 @@ namespace UnityEngine
     [Flags]
     public enum HideFlags
     {
-        None = 0,
         DontSave = 52
     }
 
@@ -60,11 +59,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
-        }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
         }
 
         // Marks this object destroyed; GameObject and Component extend it.

@@ -1,6 +1,5 @@
 // Stand-in for the engine's scene loading: LoadSceneAsync queues the load; while activation is
 // held back the operation waits at progress 0.9, and once allowed the next frame loads the scene.
-using System;
 
 namespace UnityEngine
 {

@@ -15,11 +15,6 @@ namespace UnityEngine
             get { return 1f / 60f; }
         }
 
-        public static float time
-        {
-            get { return (float)(mFrame / 60.0); }
-        }
-
         public static int frameCount
         {
             get { return mFrame; }
@@ -28,7 +23,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         UpArrow = 273,
         DownArrow = 274,
         F6 = 287,
@@ -42,7 +36,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> mHeld = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> mPrevious = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> mDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> mUp = new HashSet<KeyCode>();
         internal static bool mMouseHeld;
         internal static Vector3 mMousePosition;
 
@@ -62,11 +55,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return mDown.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return mUp.Contains(key);
         }
 
         public static bool GetMouseButton(int button)
@@ -89,19 +77,11 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             mDown.Clear();
-            mUp.Clear();
             foreach (KeyCode k in mHeld)
             {
                 if (!mPrevious.Contains(k))
                 {
                     mDown.Add(k);
-                }
-            }
-            foreach (KeyCode k in mPrevious)
-            {
-                if (!mHeld.Contains(k))
-                {
-                    mUp.Add(k);
                 }
             }
             mPrevious.Clear();
@@ -113,7 +93,6 @@ namespace UnityEngine
             mHeld.Clear();
             mPrevious.Clear();
             mDown.Clear();
-            mUp.Clear();
             mMouseHeld = false;
             mMousePosition = Vector3.zero;
             multiTouchEnabled = true;

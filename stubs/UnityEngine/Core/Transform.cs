@@ -24,11 +24,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
-        }
-
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, mParent))
@@ -179,8 +174,8 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        public Vector2 pivot { get; } = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta { get; } = new Vector2(100f, 100f);
 
         internal RectTransform()
         {

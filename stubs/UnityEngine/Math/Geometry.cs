@@ -1,7 +1,6 @@
 // Stand-in for the engine's Ray, Plane and Rect: a ray with a normalised direction, a plane with
 // its ray cast, and a 2D rectangle by position and size.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -19,21 +18,14 @@ namespace UnityEngine
         public Vector3 origin
         {
             get { return mOrigin; }
-            set { mOrigin = value; }
         }
 
         public Vector3 direction
         {
             get { return mDirection; }
-            set { mDirection = value.normalized; }
         }
 
         public Vector3 GetPoint(float distance) => mOrigin + mDirection * distance;
-
-        public override string ToString()
-        {
-            return "Origin: " + mOrigin + ", Dir: " + mDirection;
-        }
     }
 
     public struct Plane
@@ -46,11 +38,6 @@ namespace UnityEngine
             mNormal = inNormal.normalized;
             mDistance = -Vector3.Dot(mNormal, inPoint);
         }
-
-        public Vector3 normal => mNormal;
-        public float distance => mDistance;
-
-        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(mNormal, point) + mDistance;
 
         public bool Raycast(Ray ray, out float enter)
         {
@@ -81,23 +68,7 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
-        {
-        }
-
         public float xMin => x;
         public float yMin => y;
-        public float xMax => x + width;
-        public float yMax => y + height;
-        public Vector2 position => new Vector2(x, y);
-        public Vector2 size => new Vector2(width, height);
-        public Vector2 center => new Vector2(x + width / 2f, y + height / 2f);
-
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
-        }
     }
 }

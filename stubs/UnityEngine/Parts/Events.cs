@@ -1,5 +1,4 @@
 // Stand-in for the engine's UnityEngine.Events: a parameterless event holding run-time listeners.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events

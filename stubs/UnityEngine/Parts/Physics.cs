@@ -1,15 +1,12 @@
 // Stand-in for the engine's physics components: bodies and colliders kept as plain state. There is
 // no simulation or collision detection; the host sends OnTriggerEnter itself.
-using System;
 
 namespace UnityEngine
 {
     public enum ForceMode
     {
         Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Acceleration = 5
     }
 
     public static class Physics
@@ -45,7 +42,7 @@ namespace UnityEngine
         }
 
         // The torque is given in the body's own axes; Force and Acceleration act over the frame
-        // time (unit mass and inertia), Impulse and VelocityChange at once.
+        // time (unit mass and inertia).
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
             Vector3 change = transform.rotation * torque;
@@ -80,7 +77,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public float radius { get; set; } = 0.5f;
+        public float radius { get; } = 0.5f;
     }
 
     public class MeshCollider : Collider

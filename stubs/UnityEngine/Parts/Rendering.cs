@@ -1,6 +1,6 @@
 // Stand-in for the engine's rendering components and materials: cameras project and cast rays by a
-// plain perspective model of their transform and the screen; everything else is kept as state,
-// nothing is drawn.
+// plain perspective model of their transform and the screen; everything else is kept as state
+// (but material textures, which nothing reads back), nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -18,7 +18,6 @@ namespace UnityEngine
     [Flags]
     public enum DepthTextureMode
     {
-        None = 0,
         Depth = 1
     }
 
@@ -28,7 +27,7 @@ namespace UnityEngine
         private Color32 mBackground = new Color32(49, 77, 121, 5);
         private const float NearClip = 0.3f;
 
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView { get; } = 60f;
         public DepthTextureMode depthTextureMode { get; set; }
         public RenderTexture targetTexture { get; set; }
 
@@ -138,7 +137,6 @@ namespace UnityEngine
         private static readonly int sColor = Shader.PropertyToID("_Color");
         private Dictionary<int, Color> mColors = new Dictionary<int, Color>();
         private Dictionary<int, float> mFloats = new Dictionary<int, float>();
-        private Dictionary<int, Texture> mTextures = new Dictionary<int, Texture>();
 
         internal Material()
         {
@@ -154,7 +152,6 @@ namespace UnityEngine
             name = source.name;
             mColors = new Dictionary<int, Color>(source.mColors);
             mFloats = new Dictionary<int, float>(source.mFloats);
-            mTextures = new Dictionary<int, Texture>(source.mTextures);
         }
 
         public Color color
@@ -167,7 +164,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
 
         public Color GetColor(int id)
@@ -192,15 +188,8 @@ namespace UnityEngine
             mFloats[id] = value;
         }
 
-        public Texture GetTexture(int id)
-        {
-            Texture value;
-            return mTextures.TryGetValue(id, out value) ? value : null;
-        }
-
         public void SetTexture(int id, Texture value)
         {
-            mTextures[id] = value;
         }
     }
 
@@ -211,16 +200,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
-
-        public Material sharedMaterial
-        {
-            get { return mMaterial; }
-            set
-            {
-                mMaterial = value;
-                mOwnsMaterial = false;
-            }
-        }
 
         // The first read gives this renderer its own copy of the shared material, as the engine does.
         public Material material
@@ -267,7 +246,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
 
         public void Play()
         {
@@ -281,7 +259,6 @@ namespace UnityEngine
 
         public void Emit(int count)
         {
-            particleCount += count;
         }
     }
 }

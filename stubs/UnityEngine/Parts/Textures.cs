@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum TextureFormat
     {
-        ARGB32 = 5,
         RGB24 = 3,
         RGBA32 = 4
     }

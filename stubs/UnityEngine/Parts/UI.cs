@@ -1,7 +1,6 @@
 // Stand-in for the engine's UI: graphics, buttons, sliders and scroll views kept as state, Canvas,
 // and RectTransformUtility's conversions between screen, world and rect-local points. Nothing is
 // laid out or drawn.
-using System;
 using UnityEngine.Events;
 
 namespace UnityEngine.UI
@@ -44,7 +43,6 @@ namespace UnityEngine.UI
                 }
                 return mImage;
             }
-            set { mImage = value; }
         }
 
         // Run-time listeners are not copied by Instantiate.
