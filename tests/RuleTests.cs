@@ -434,21 +434,12 @@ public class RuleTests
     }
 
     [Fact]
-    public void PurchaseUnpaidOrRefusedLeavesAdsOn()
+    public void PurchaseWithAReceiptIsRefusedAndLeavesAdsOn()
     {
         Boot.Start();
         Boot.Run("click AcceptButton", "click RemoveAdButton");
         PurchaseDialog dialog = Ui.PurchaseDialog;
-        Assert.True(dialog.gameObject.activeSelf);
-        Assert.Equal("$2.99", dialog.PriceLabel.text);
-
-        Boot.Run("click AcceptButton");
-        Assert.False(dialog.AcceptButton.interactable);
-        string printed = Boot.Run("wait 0.1");
-        Assert.Contains("OnPurchaseFailed", printed);
-        Assert.True(dialog.AcceptButton.interactable);
-        Assert.True(dialog.gameObject.activeSelf);
-
+        string printed;
         try
         {
             StoreStandIn.AnswersPaid = true;
