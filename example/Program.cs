@@ -22,7 +22,6 @@ public static class Program
                 scene = args[i];
             }
         }
-        Directory.CreateDirectory(data);
         EngineHost.DataPath = Path.GetFullPath(data);
         Scenes.Register();
         EngineHost.LoadScene(scene);

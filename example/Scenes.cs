@@ -9,13 +9,11 @@ public static class Scenes
         EngineHost.RegisterScene("SplashScene", BuildSplash);
         EngineHost.RegisterScene("LevelScene", BuildLevel);
         EngineHost.RegisterScene("Wheel", BuildWheel);
-        foreach (string line in Resources.Load<TextAsset>("Data/Levels").text.Split('\n'))
+        // A platform prefab for each level of the game's catalogue.
+        LevelsManager.GetInstance().InitializeManager();
+        foreach (LevelDefinition level in LevelsManager.GetInstance().GetAllLevels().Values)
         {
-            string[] values = line.Trim().Split(';');
-            if (values.Length >= 8 && values[0] != "id")
-            {
-                EngineHost.RegisterPrefab("Levels/" + values[1], BuildPlatform);
-            }
+            EngineHost.RegisterPrefab(level.GetFilePath(), BuildPlatform);
         }
         EngineHost.RegisterPrefab("Prefabs/Gem", () =>
         {

@@ -23,7 +23,6 @@ public static class Boot
     public static string Start(string dataPath)
     {
         EngineHost.Reset();
-        Directory.CreateDirectory(dataPath);
         DataPath = dataPath;
         EngineHost.DataPath = dataPath;
         if (!sRegistered)

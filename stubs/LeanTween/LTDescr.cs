@@ -10,7 +10,6 @@ public class LTDescr
     internal float mDuration;
     internal bool mIsCall;
     internal bool mDone;
-    internal LTDescr mAfter;
     private readonly bool mHasTarget;
     private readonly Action mBegin;
     private readonly Func<float, float> mApply;
@@ -43,7 +42,7 @@ public class LTDescr
         if (!mStarted)
         {
             mPassed += dt;
-            if (mPassed < mDelay || (mAfter != null && !mAfter.mDone))
+            if (mPassed < mDelay)
             {
                 return;
             }
@@ -187,7 +186,7 @@ public class LTDescr
     public LTDescr setOnCompleteOnStart(bool onCompleteOnStart)
     {
         mCompleteOnStart = onCompleteOnStart;
-        if (onCompleteOnStart && !mStarted && !mIsCall && mDuration <= 0f && mDelay <= 0f && mAfter == null)
+        if (onCompleteOnStart && !mStarted && !mIsCall && mDuration <= 0f && mDelay <= 0f)
         {
             Begin();
             Step();

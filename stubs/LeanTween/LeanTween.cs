@@ -304,14 +304,11 @@ public static class LeanTween
 public class LTSeq
 {
     private float mTotal;
-    private LTDescr mLast;
 
     public LTSeq append(LTDescr d)
     {
         d.mDelay += mTotal;
-        d.mAfter = mLast;
         mTotal = d.mDelay + d.mDuration;
-        mLast = d;
         return this;
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Appodeal ad service: each initialised ad type loads (its listener hears Loaded a
-// frame later) and loads again after each show when auto-cache is on; show of a loaded ad calls
+// Stand-in for the Appodeal ad service: each initialised ad type loads (its listener hears Loaded on
+// a later frame) and loads again after each show; show of a loaded ad calls
 // Shown, then on later frames Closed (a rewarded video: Finished, then Closed(true)).
 using System;
 
@@ -37,7 +37,6 @@ namespace AppodealAds.Unity.Api
 
         private static int mLoading;
         private static int mLoaded;
-        private static int mNoAutoCache;
         private static IInterstitialAdListener mInterstitialListener;
         private static IRewardedVideoAdListener mRewardedListener;
 
@@ -45,7 +44,7 @@ namespace AppodealAds.Unity.Api
         {
             UnityEngine.EngineHost.Resetting += () =>
             {
-                mLoading = mLoaded = mNoAutoCache = 0;
+                mLoading = mLoaded = 0;
                 mInterstitialListener = null;
                 mRewardedListener = null;
             };
@@ -82,7 +81,6 @@ namespace AppodealAds.Unity.Api
         public static void setAutoCache(int adTypes, bool autoCache)
         {
             ServiceHost.Print("Appodeal", "setAutoCache", Names(adTypes), autoCache);
-            mNoAutoCache = autoCache ? mNoAutoCache & ~adTypes : mNoAutoCache | adTypes;
         }
 
         public static void onResume()
@@ -99,20 +97,13 @@ namespace AppodealAds.Unity.Api
                 return false;
             }
             mLoaded &= ~type;
-            Action reload = () =>
-            {
-                if ((mNoAutoCache & type) == 0)
-                {
-                    Load(type);
-                }
-            };
             if (type == INTERSTITIAL)
             {
                 mInterstitialListener?.onInterstitialShown();
                 ServiceHost.Later(1, () =>
                 {
                     mInterstitialListener?.onInterstitialClosed();
-                    reload();
+                    Load(type);
                 });
             }
             else
@@ -122,7 +113,7 @@ namespace AppodealAds.Unity.Api
                 ServiceHost.Later(2, () =>
                 {
                     mRewardedListener?.onRewardedVideoClosed(true);
-                    reload();
+                    Load(type);
                 });
             }
             return true;

@@ -10,7 +10,6 @@ using UnityEngine;
 internal static class ServiceHost
 {
     private static readonly List<KeyValuePair<int, Action>> mLater = new List<KeyValuePair<int, Action>>();
-    private static int mFrame;
 
     static ServiceHost()
     {
@@ -42,17 +41,16 @@ internal static class ServiceHost
         return Convert.ToString(value, CultureInfo.InvariantCulture);
     }
 
-    // Runs the action in the Frame event of the frame after the next one that starts.
+    // Runs the action in the Frame event of a later frame: the next one for 0, the one after for 1.
     internal static void Later(int frames, Action action)
     {
-        mLater.Add(new KeyValuePair<int, Action>(mFrame + frames + 1, action));
+        mLater.Add(new KeyValuePair<int, Action>(Time.frameCount + frames + 1, action));
     }
 
     private static void OnFrame()
     {
-        mFrame++;
-        List<KeyValuePair<int, Action>> due = mLater.Where(p => p.Key <= mFrame).ToList();
-        mLater.RemoveAll(p => p.Key <= mFrame);
+        List<KeyValuePair<int, Action>> due = mLater.Where(p => p.Key <= Time.frameCount).ToList();
+        mLater.RemoveAll(p => p.Key <= Time.frameCount);
         foreach (KeyValuePair<int, Action> p in due)
         {
             p.Value();

@@ -79,7 +79,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour mOwner;
         internal IEnumerator mRoutine;
-        internal object mWait;
         internal int mWaitFrame;
         internal bool mDone;
 
@@ -89,14 +88,9 @@ namespace UnityEngine
             mRoutine = routine;
         }
 
-        // The routine runs on to its next yield once what it waits for is over: null (or anything
-        // else) waits one frame, an AsyncOperation until it is done.
+        // The routine runs on to its next yield one frame after the last.
         internal bool Ready()
         {
-            if (mWait is AsyncOperation)
-            {
-                return ((AsyncOperation)mWait).isDone;
-            }
             return Time.frameCount > mWaitFrame;
         }
 
@@ -107,7 +101,6 @@ namespace UnityEngine
                 mDone = true;
                 return;
             }
-            mWait = mRoutine.Current;
             mWaitFrame = Time.frameCount;
         }
     }

@@ -120,12 +120,6 @@ namespace UnityEngine
             {
                 source = ((Component)original).gameObject;
             }
-            if ((object)source == null)
-            {
-                Object copy = (Object)original.MemberwiseClone();
-                copy.mName = original.name + "(Clone)";
-                return copy;
-            }
             EngineHost.BeginBuild(false);
             try
             {

@@ -25,10 +25,8 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] mExtensions = { ".txt", ".mat", ".physicMaterial", ".png", ".wav" };
-        // Loaded assets stay the same objects while anything holds them; UnloadUnusedAssets lets
-        // go of the ones nothing else holds.
-        static readonly Dictionary<string, WeakReference<Object>> mCache = new Dictionary<string, WeakReference<Object>>();
-        static readonly HashSet<Object> mLoaded = new HashSet<Object>(ReferenceEqualityComparer.Instance);
+        // A loaded asset stays the same object until it is unloaded.
+        static readonly Dictionary<string, Object> mCache = new Dictionary<string, Object>();
 
         public static Object Load(string path)
         {
@@ -81,11 +79,9 @@ namespace UnityEngine
 
         static Object Cached(string key, string file, Type made)
         {
-            WeakReference<Object> weak;
             Object asset;
-            if (mCache.TryGetValue(key, out weak) && weak.TryGetTarget(out asset) && !asset.mDestroyed)
+            if (mCache.TryGetValue(key, out asset) && !asset.mDestroyed)
             {
-                mLoaded.Add(asset);
                 return asset;
             }
             string name = Path.GetFileNameWithoutExtension(file);
@@ -115,14 +111,12 @@ namespace UnityEngine
                 asset = AudioClip.FromWav(File.ReadAllBytes(file));
             }
             asset.name = name;
-            mCache[key] = new WeakReference<Object>(asset);
-            mLoaded.Add(asset);
+            mCache[key] = asset;
             return asset;
         }
 
         public static AsyncOperation UnloadUnusedAssets()
         {
-            mLoaded.Clear();
             AsyncOperation op = new AsyncOperation(null);
             op.mDone = true;
             return op;
@@ -130,11 +124,9 @@ namespace UnityEngine
 
         public static void UnloadAsset(Object assetToUnload)
         {
-            mLoaded.Remove(assetToUnload);
-            foreach (KeyValuePair<string, WeakReference<Object>> entry in new List<KeyValuePair<string, WeakReference<Object>>>(mCache))
+            foreach (KeyValuePair<string, Object> entry in new List<KeyValuePair<string, Object>>(mCache))
             {
-                Object asset;
-                if (entry.Value.TryGetTarget(out asset) && ReferenceEquals(asset, assetToUnload))
+                if (ReferenceEquals(entry.Value, assetToUnload))
                 {
                     mCache.Remove(entry.Key);
                 }
@@ -144,7 +136,6 @@ namespace UnityEngine
         internal static void Clear()
         {
             mCache.Clear();
-            mLoaded.Clear();
         }
     }
 }

@@ -15,11 +15,6 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; } = true;
 
-        public bool isDone
-        {
-            get { return mDone; }
-        }
-
         public float progress
         {
             get { return mDone ? 1f : 0.9f; }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Color, Color32 and ColorUtility: RGBA colours as floats or bytes,
-// and parsing of "#RGB", "#RGBA", "#RRGGBB", "#RRGGBBAA" and a few colour names.
+// and parsing of "#RRGGBB" and "#RRGGBBAA".
 using System;
 using System.Globalization;
 
@@ -25,10 +25,6 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1f, 1f, 1f, 1f);
-        public static Color black => new Color(0f, 0f, 0f, 1f);
-        public static Color red => new Color(1f, 0f, 0f, 1f);
-        public static Color blue => new Color(0f, 0f, 1f, 1f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
 
         public static bool operator ==(Color x, Color y) => Math.Abs(x.r - y.r) < 1e-5f && Math.Abs(x.g - y.g) < 1e-5f && Math.Abs(x.b - y.b) < 1e-5f && Math.Abs(x.a - y.a) < 1e-5f;
         public static bool operator !=(Color x, Color y) => !(x == y);
@@ -69,29 +65,13 @@ namespace UnityEngine
 
     public static class ColorUtility
     {
+        // Reads "#RRGGBB" and "#RRGGBBAA".
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(0f, 0f, 0f, 1f);
-            if (string.IsNullOrEmpty(htmlString))
-            {
-                return false;
-            }
-            if (htmlString[0] != '#')
-            {
-                return TryName(htmlString.ToLowerInvariant(), out color);
-            }
-            string hex = htmlString.Substring(1);
-            if (hex.Length == 3 || hex.Length == 4)
-            {
-                string wide = "";
-                foreach (char c in hex)
-                {
-                    wide += new string(c, 2);
-                }
-                hex = wide;
-            }
             uint v;
-            if ((hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v))
+            string hex = htmlString.Substring(1);
+            if (htmlString[0] != '#' || (hex.Length != 6 && hex.Length != 8) || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v))
             {
                 return false;
             }
@@ -101,22 +81,6 @@ namespace UnityEngine
             }
             color = new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
             return true;
-        }
-
-        private static bool TryName(string name, out Color color)
-        {
-            switch (name)
-            {
-                case "white": color = Color.white; return true;
-                case "black": color = Color.black; return true;
-                case "red": color = Color.red; return true;
-                case "green": color = new Color(0f, 0.5f, 0f, 1f); return true;
-                case "blue": color = Color.blue; return true;
-                case "yellow": color = new Color(1f, 1f, 0f, 1f); return true;
-                case "grey":
-                case "gray": color = Color.gray; return true;
-                default: color = new Color(0f, 0f, 0f, 1f); return false;
-            }
         }
     }
 }

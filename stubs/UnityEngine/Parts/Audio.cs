@@ -43,6 +43,11 @@ namespace UnityEngine
 
     public static class AudioListener
     {
+        static AudioListener()
+        {
+            EngineHost.Resetting += () => pause = false;
+        }
+
         public static bool pause { get; set; }
     }
 

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
         Acceleration = 5
     }
 
@@ -16,8 +15,6 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        private bool mSleeping;
-
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
@@ -31,32 +28,26 @@ namespace UnityEngine
             set { transform.position = value; }
         }
 
+        // With no simulation a body never falls asleep.
         public bool IsSleeping()
         {
-            return mSleeping;
+            return false;
         }
 
         public void WakeUp()
         {
-            mSleeping = false;
         }
 
-        // The torque is given in the body's own axes; Force and Acceleration act over the frame
-        // time (unit mass and inertia).
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        // The torque is given in the body's own axes and acts over the frame time.
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode)
         {
-            Vector3 change = transform.rotation * torque;
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration)
-            {
-                change = change * Time.deltaTime;
-            }
+            Vector3 change = transform.rotation * torque * Time.deltaTime;
             Vector3 spin = angularVelocity + change;
             if (spin.magnitude > maxAngularVelocity)
             {
                 spin = spin.normalized * maxAngularVelocity;
             }
             angularVelocity = spin;
-            mSleeping = false;
         }
     }
 
