@@ -16,7 +16,15 @@ public static class Boot
     // A new player: empty data folder, SplashScene, focus, frames until the level scene's menu.
     public static string Start()
     {
-        return Start(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        return Start(NewDataPath());
+    }
+
+    // A new, empty temporary folder.
+    public static string NewDataPath()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
     }
 
     // Starts again on the given data folder (a second launch when it holds a main.dat).

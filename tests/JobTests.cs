@@ -21,17 +21,10 @@ public class JobTests
         get { return Boot.Level.ball; }
     }
 
-    static string NewDir()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     // Boots on a new data folder that holds the given main.dat, if any.
     static string Launch(string saved)
     {
-        string dir = NewDir();
+        string dir = Boot.NewDataPath();
         if (saved != null)
         {
             File.WriteAllText(Path.Combine(dir, "main.dat"), saved);
@@ -62,7 +55,7 @@ public class JobTests
     {
         EngineHost.Reset();
         Scenes.Register();
-        EngineHost.DataPath = NewDir();
+        EngineHost.DataPath = Boot.NewDataPath();
         EngineHost.LoadScene("SplashScene");
         string output = Boot.Capture(() => EngineHost.RunSeconds(1f));
         Transform logo = GameObject.Find("Logo").transform;
