@@ -148,6 +148,17 @@ public static class Commands
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "wheel spin x: {0:0.00}, _MotionAmount: {1:0.000}",
                     go.GetComponent<Rigidbody>().angularVelocity.x, wheel.motionVectorRenderer.material.GetFloat("_MotionAmount")));
             }
+            BallController ball = go.GetComponent<BallController>();
+            if (ball != null)
+            {
+                Console.WriteLine("ball at " + Vec(go.transform.position) + ", spikes " + (ball.SpikesModel.activeSelf ? "shown" : "hidden"));
+            }
+            PlatformController platform = go.GetComponent<PlatformController>();
+            if (platform != null)
+            {
+                Transform holder = go.transform.parent;
+                Console.WriteLine("platform " + platform.LevelId + ": at " + Vec(holder.position) + ", scale " + Vec(holder.localScale) + ", angles " + Vec(holder.eulerAngles));
+            }
         }
         if (GameObject.Find("LevelController") != null)
         {
@@ -157,5 +168,11 @@ public static class Commands
         {
             Console.WriteLine(t);
         }
+    }
+
+    static string Vec(Vector3 v)
+    {
+        // Adding 0 turns a negative zero into 0, so it doesn't print as -0.00.
+        return string.Format(CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00}, {2:0.00})", v.x + 0f, v.y + 0f, v.z + 0f);
     }
 }
