@@ -24,9 +24,10 @@ public class AppController : MonoBehaviour
         {
             instance = this;
         }
-        else if (instance == this)
+        else if (instance != this)
         {
             Destroy(gameObject);
+            return;
         }
         DontDestroyOnLoad(gameObject);
         IAPManager iapM = GetIAPManager();

@@ -186,7 +186,7 @@ public class BallSkinsManager
 
         ballsList.Sort((BallSkinDefinition _first, BallSkinDefinition _second) =>
         {
-            if (_first.Price >= _second.Price)
+            if (_first.Price > _second.Price)
                 return 1;
             if (_first.Price < _second.Price)
                 return -1;

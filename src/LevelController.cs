@@ -235,9 +235,10 @@ public class LevelController : MonoBehaviour
             levelUiController.ShowPrivacyDialog(this);
         }
 
-        // Set after PlayRandomMusic, so the next PlayRandomMusic call avoids track 1 even if
-        // another track was picked at start.
-        mCurrentLevelMusic = 1;
+        // With no track picked at start, the next PlayRandomMusic call avoids track 1; a picked
+        // track is kept, so it is not picked again next.
+        if (mCurrentLevelMusic == 0)
+            mCurrentLevelMusic = 1;
 
         Dictionary<string, object> evDict = new Dictionary<string, object>();
         evDict["level"] = Profile.GetInstance().data.CurrentLevel + 1;

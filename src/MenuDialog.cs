@@ -269,8 +269,8 @@ public class MenuDialog : MonoBehaviour
         LeanTween.alpha(SettingsButton.gameObject.transform as RectTransform, 0f, 0.25f).setEase(LeanTweenType.easeOutSine).setOnComplete(() => SettingsButton.gameObject.SetActive(false));
         LeanTween.alpha(BallSkinButton.gameObject.transform as RectTransform, 0f, 0.25f).setEase(LeanTweenType.easeOutSine).setOnComplete(() => BallSkinButton.gameObject.SetActive(false));
 
-        // This does not clear mSettingsOnScreen, so if the panel was open the next settings click
-        // sends it to the closed position again.
+        // The flag is cleared too, so the next settings click opens the panel.
+        mSettingsOnScreen = false;
         HideSettingsButtons();
     }
 

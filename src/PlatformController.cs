@@ -249,7 +249,7 @@ public class PlatformController : MonoBehaviour
 				LeanTween.sequence(true).append(LeanTween.moveLocalX(_go, startPos.x - _val, _time).setEaseOutSine())
 										.append(LeanTween.moveLocalX(_go, startPos.x - _val, _pause).setEaseOutSine())
 										.append(LeanTween.moveLocalX(_go, startPos.x, _time).setEaseOutSine());
-			}).setRepeat(-1).setOnCompleteOnStart(true);
+			}).setRepeat(-1).setDelay(_delay).setOnCompleteOnStart(true);
 		} else if (_axis == "y")
 		{
 			LeanTween.delayedCall(_go, (_time + _pause) * 2, ()=>{
@@ -314,14 +314,14 @@ public class PlatformController : MonoBehaviour
 				LeanTween.sequence(true).append(LeanTween.rotateAroundLocal(_go, Vector3.up, _to, _time).setEaseOutSine())
 										.append(LeanTween.rotateAroundLocal(_go, Vector3.up, 0, _pause).setEaseOutSine())
 										.append(LeanTween.rotateAroundLocal(_go, Vector3.up, -_to, _time).setEaseOutSine());
-			}).setRepeat(-1).setOnCompleteOnStart(true);
+			}).setRepeat(-1).setOnCompleteOnStart(true).setDelay(_delay);
 		} else if (_axis == "z")
 		{
 			LeanTween.delayedCall(_go, (_time + _pause) * 2, ()=>{
 				LeanTween.sequence(true).append(LeanTween.rotateAroundLocal(_go, Vector3.forward, _to, _time).setEaseOutSine())
 										.append(LeanTween.rotateAroundLocal(_go, Vector3.forward, 0, _pause).setEaseOutSine())
 										.append(LeanTween.rotateAroundLocal(_go, Vector3.forward, -_to, _time).setEaseOutSine());
-			}).setRepeat(-1).setOnCompleteOnStart(true);
+			}).setRepeat(-1).setOnCompleteOnStart(true).setDelay(_delay);
 		}
 	}
 
@@ -397,7 +397,7 @@ public class PlatformController : MonoBehaviour
 				col.convex = true;
 				col.isTrigger = true;
 
-				go.transform.position = t.gameObject.transform.position;
+				go.transform.position = t.gameObject.transform.position - new Vector3(0, 0.2f, 0);
 				go.transform.parent = this.transform;
 			}
 		}
@@ -407,7 +407,7 @@ public class PlatformController : MonoBehaviour
 	{
 		if (mFinalParticles == null)
 		{
-			GameObject particles = transform.Find("FinalParticles").gameObject;
+			Transform particles = transform.Find("FinalParticles");
 			if(particles != null)
 			{
 				mFinalParticles = (GameObject)Instantiate(Resources.Load("Effects/FinalResurection"));
@@ -431,7 +431,7 @@ public class PlatformController : MonoBehaviour
 	{
 		if (mFinalParticles2 == null)
 		{
-			GameObject particles = transform.Find("FinalParticles").gameObject;
+			Transform particles = transform.Find("FinalParticles");
 			if (particles != null)
 			{
 				mFinalParticles2 = (GameObject)Instantiate(Resources.Load("Effects/Firework"));
@@ -457,7 +457,7 @@ public class PlatformController : MonoBehaviour
 		// effect and the other does nothing.
 		if (mFinalParticles == null)
 		{
-			GameObject particles = transform.Find("FinalParticles").gameObject;
+			Transform particles = transform.Find("FinalParticles");
 			if (particles != null)
 			{
 				mFinalParticles = (GameObject)Instantiate(Resources.Load("Effects/FinalResurection"));

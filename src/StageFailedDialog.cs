@@ -64,6 +64,8 @@ public class StageFailedDialog : MonoBehaviour
             restartButton.onClick.AddListener(delegate { RestartButtonClicked(); });
             ContinueButton.onClick.AddListener(delegate { ContinueButtonClicked(); });
         }
+        // Drops the glow's tweens from the last showing, so its endless spin does not stack.
+        LeanTween.cancel(SnailGlow.gameObject);
 
         // Shows the counter against the maximum, for example "3/" followed by SnailMax.
         SnailCounter.text = Profile.GetInstance().data.SnailBonusCounter + "/" +  Profile.SnailMax ;

@@ -84,8 +84,12 @@ public class JobTests
         }
         Assert.True(Boot.Data.TestEnableApplyNewBall && Boot.Data.TestEnableRestartButtonPause);
         Profile profile = Profile.GetInstance();
-        EngineHost.LoadScene("LevelScene");
-        EngineHost.RunFrames(2);
+        output = Boot.Capture(() =>
+        {
+            EngineHost.LoadScene("LevelScene");
+            EngineHost.RunFrames(2);
+        });
+        Assert.DoesNotContain("[Store] Initialize", output);
         Assert.Single(EngineHost.SceneObjects, go => go.GetComponent<AppController>() != null);
         Assert.Same(profile, Profile.GetInstance());
 
@@ -125,6 +129,22 @@ public class JobTests
         Assert.InRange(maxX, -0.1f, 0.01f);
         Assert.InRange(turn, 85f, 90.5f);
         Assert.InRange(loop, 170f, 180f);
+
+        // A delay holds back a move on x and a two-way turn on y and z alike.
+        GameObject[] delayed = { new GameObject("MoveX"), new GameObject("TurnY"), new GameObject("TurnZ") };
+        platforms[0].InitDynamicMove(delayed[0], "x", 2f, 0.5f, 0f, 1f);
+        platforms[0].InitDynamicRotation(delayed[1], "y", 90f, 0.5f, 0f, 1f);
+        platforms[0].InitDynamicRotation(delayed[2], "z", 90f, 0.5f, 0f, 1f);
+        Boot.Run("wait 0.75");
+        Assert.All(delayed, go => Assert.True(go.transform.localPosition == Vector3.zero && go.transform.localRotation == Quaternion.identity));
+        Boot.Run("wait 0.75");
+        Assert.All(delayed, go => Assert.False(go.transform.localPosition == Vector3.zero && go.transform.localRotation == Quaternion.identity));
+
+        // A platform without a FinalParticles marker goes without the final effects, and no error.
+        PlatformController bare = new GameObject("Bare").AddComponent<PlatformController>();
+        bare.PrepareFinalParticles();
+        bare.PrepareFinalParticles2();
+        bare.PreparePlatformParticles();
     }
 
     [Fact]
