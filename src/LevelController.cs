@@ -439,9 +439,7 @@ public class LevelController : MonoBehaviour
 
     public float GetCurrentPlatformScale()
     {
-        // sc is unused; the parent's x scale is returned because the grow-in tween scales all axes
-        // equally.
-        float sc = mPlatforms[mLevelInStage].transform.parent.localScale.x;
+        // The parent's x scale is returned because the grow-in tween scales all axes equally.
         return mPlatforms[mLevelInStage].transform.parent.localScale.x;
     }
 
@@ -1038,8 +1036,6 @@ public class LevelController : MonoBehaviour
 
         if (mStarted)
         {
-            Vector3 localEnvl = mPlatforms[mLevelInStage].transform.parent.transform.localEulerAngles.normalized;
-
             // Press and release are tracked by edge, and only while the ball is on a platform, so
             // a drag that starts in mid-air is ignored.
             if (Input.GetMouseButton(0) && !mClicked)
@@ -1281,8 +1277,7 @@ public class LevelController : MonoBehaviour
             SnailParticles.SetActive(true);
             SnailParticles.GetComponent<ParticleSystem>().Play();
 
-            // target is computed but unused; the particles move from the slider's world position.
-            Vector2 target = SwitchToRectTransform(levelUiController.SnailSlider.transform as RectTransform, levelUiController.transform as RectTransform);
+            // The particles move from the slider's world position.
             Vector3 aimPoint = levelUiController.SnailSlider.transform.position;
             SnailParticles.transform.position = aimPoint;
 

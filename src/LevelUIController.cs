@@ -360,8 +360,6 @@ public class LevelUIController : MonoBehaviour
 		LTSeq seq = LeanTween.sequence();
 		seq.append(LeanTween.scale((RectTransform)SnailSlider.transform, new Vector3(0.8f, 0.8f, 0.8f), 0.25f).setEaseInSine());
 		seq.append(LeanTween.scale((RectTransform)SnailSlider.transform, new Vector3(0.7f, 0.7f, 0.7f), 0.25f).setEaseInSine());
-		// screenpos is computed but not used.
-		Vector3 screenpos = Camera.main.WorldToScreenPoint(levelController.ball.transform.position);
 		levelController.FlySnailParticles();
 
 		Profile.GetInstance().data.SnailBonusCounter = 0;
