@@ -50,7 +50,7 @@ public class BallSkinsManager
         // Each line after the header is Id;Name;NameNormal;Metallic;Smoothness;Price. Lines under
         // 2 characters or with fewer than two fields are skipped. Every other line needs all six
         // fields.
-        TextAsset txtAssets = (TextAsset)Resources.Load<TextAsset>("Data/BallSkins");
+        TextAsset txtAssets = Resources.Load<TextAsset>("Data/BallSkins");
         string txt = txtAssets.text;
 
         string[] lines = txt.Split('\n');

@@ -44,7 +44,7 @@ public class ColorSchemesManager
         // Each line after the header is gradient;platform;main light;point light;UI;inverse
         // flag;dynamic colour, with colours in hex and no '#'. Lines with fewer than four fields
         // are skipped, and kept lines need all seven.
-        TextAsset txtAssets = (TextAsset)Resources.Load<TextAsset>("Data/ColorSchemesFinal");
+        TextAsset txtAssets = Resources.Load<TextAsset>("Data/ColorSchemesFinal");
         string txt = txtAssets.text;
 
         string[] lines = txt.Split('\n');
@@ -69,7 +69,7 @@ public class ColorSchemesManager
                 Color gradientCol = new Color();
                 // The TryParseHtmlString result is ignored, so a bad colour is not reported.
                 ColorUtility.TryParseHtmlString("#" + col, out gradientCol);
-                float fp = (float)perc / 100.0f;
+                float fp = perc / 100.0f;
                 var grdCol = new GradientColorKey(gradientCol, fp);
                 var grdAlpha = new GradientAlphaKey(1.0f, fp);
                 colorKeys.Add(grdCol);

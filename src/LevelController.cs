@@ -423,7 +423,7 @@ public class LevelController : MonoBehaviour
         {
             // Later platforms start at 1% scale and grow to full size over 1.5 s.
             mPlatforms[mLevelInStage].transform.parent.localScale = new Vector3(0.01f, 0.01f, 0.01f);
-            LeanTween.scale(mPlatforms[mLevelInStage].transform.parent.transform.gameObject, new Vector3(1f, 1f, 1f), 1.5f).setEaseOutSine();
+            LeanTween.scale(mPlatforms[mLevelInStage].transform.parent.gameObject, new Vector3(1f, 1f, 1f), 1.5f).setEaseOutSine();
         }
 
         // Per-platform analytics are sent only for the first five levels.

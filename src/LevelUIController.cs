@@ -133,7 +133,7 @@ public class LevelUIController : MonoBehaviour
 			LeanTween.scale((RectTransform)RewardBall.transform, new Vector3(0.0f, 0.0f, 0), 0.0f).setOnCompleteOnStart(true);
 			LeanTween.scale((RectTransform)RewardBall.transform, new Vector3(0.5f, 0.5f, 0.5f), 0.5f).setEaseOutSine().setOnComplete(() =>
 			{
-				Vector3 worldpos = ((RectTransform)(BallSkinsButton.transform)).position;
+				Vector3 worldpos = BallSkinsButton.transform.position;
 				Vector2 screenpos;
 				Vector3 screenPoint = Camera.main.WorldToScreenPoint(worldpos);
 				// The skins button's position is converted to a local point in BottomPanel, which
@@ -257,7 +257,7 @@ public class LevelUIController : MonoBehaviour
 		float start = levelSlider.value;
 		// _level is zero-based, so the bar shows completed sublevels, for example 2 of 5 gives
 		// 0.4; _lastLevel forces a full bar. _levels of 0 would give NaN or infinity.
-		float target = (float)(_level) / (float)_levels;
+		float target = (float)_level / _levels;
 		if (_lastLevel) target = 1.0f;
 		LeanTween.value(start, target, 0.5f).setEaseOutSine().setOnUpdate((float _val) =>
 		{

@@ -411,7 +411,7 @@ public class PlatformController : MonoBehaviour
 			if(particles != null)
 			{
 				mFinalParticles = (GameObject)Instantiate(Resources.Load("Effects/FinalResurection"));
-				mFinalParticles.transform.position = particles.transform.position + new Vector3(0, 0.5f, 0);
+				mFinalParticles.transform.position = particles.position + new Vector3(0, 0.5f, 0);
 				mFinalParticles.transform.parent = this.transform;
 				mFinalParticles.SetActive(false);
 			}
@@ -435,7 +435,7 @@ public class PlatformController : MonoBehaviour
 			if (particles != null)
 			{
 				mFinalParticles2 = (GameObject)Instantiate(Resources.Load("Effects/Firework"));
-				mFinalParticles2.transform.position = particles.transform.position + new Vector3(0, 0.6f, 0);
+				mFinalParticles2.transform.position = particles.position + new Vector3(0, 0.6f, 0);
 				mFinalParticles2.transform.parent = this.transform;
 				mFinalParticles2.SetActive(false);
 			}
@@ -461,7 +461,7 @@ public class PlatformController : MonoBehaviour
 			if (particles != null)
 			{
 				mFinalParticles = (GameObject)Instantiate(Resources.Load("Effects/FinalResurection"));
-				mFinalParticles.transform.position = particles.transform.position + new Vector3(0, 0.5f, 0);
+				mFinalParticles.transform.position = particles.position + new Vector3(0, 0.5f, 0);
 				mFinalParticles.transform.parent = this.transform;
 				mFinalParticles.SetActive(false);
 			}
@@ -516,7 +516,7 @@ public class PlatformController : MonoBehaviour
 		}
 		gameObject.SetActive(false);
 		this.transform.localEulerAngles = new Vector3(0, mDefaultAngle, 0);
-		transform.parent.transform.localEulerAngles = new Vector3(0, 0, 0);
+		transform.parent.localEulerAngles = new Vector3(0, 0, 0);
 
 		EnablePlatformCollider();
 	}

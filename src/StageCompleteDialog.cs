@@ -298,7 +298,7 @@ public class StageCompleteDialog : MonoBehaviour {
 
         Point3.color = Color.white;
 
-        UpdateCrystalsSlider((int)(mCurrentCrystals ));
+        UpdateCrystalsSlider(mCurrentCrystals);
 
         LeanTween.delayedCall(0.5f, () =>
         {
@@ -465,7 +465,7 @@ public class StageCompleteDialog : MonoBehaviour {
         Vector2 localPos;
         Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(null, pos);
 
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((Ball2.transform.parent as RectTransform).transform as RectTransform, screenPos, null, out localPos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(Ball2.transform.parent as RectTransform, screenPos, null, out localPos);
 
         LeanTween.move(Ball2.rectTransform, localPos, 0.5f).setEaseInOutQuad().setDelay(1.0f).setOnComplete(
                () =>
