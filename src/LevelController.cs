@@ -1255,12 +1255,12 @@ public class LevelController : MonoBehaviour
         cam.Render();
         var oldRT = RenderTexture.active;
         RenderTexture.active = cam.targetTexture;
-        var tex2 = new Texture2D(cam.targetTexture.width, cam.targetTexture.height, TextureFormat.RGB24, false);
-        tex2.ReadPixels(new Rect(0, 0, cam.targetTexture.width, cam.targetTexture.height), 0, 0);
+        var texture = new Texture2D(cam.targetTexture.width, cam.targetTexture.height, TextureFormat.RGB24, false);
+        texture.ReadPixels(new Rect(0, 0, cam.targetTexture.width, cam.targetTexture.height), 0, 0);
         RenderTexture.active = oldRT;
-        tex2.Apply();
-        byte[] bytes = tex2.EncodeToPNG();
-        Destroy(tex2);
+        texture.Apply();
+        byte[] bytes = texture.EncodeToPNG();
+        Destroy(texture);
         // Files are named by screen size and timestamp in persistentDataPath.
         File.WriteAllBytes(Application.persistentDataPath + "/" + "screen_" + width + "_" + height + "_" + Profile.GetTimestamp() + ".png", bytes);
         cam.targetTexture = null;

@@ -343,15 +343,15 @@ public class Profile : MonoBehaviour
             int numberOfLevels = difficultyDispersion[diffIndex];
             for(int i = 0; i < numberOfLevels; i++)
             {
-                LevelDefinition level2 = LevelsManager.GetInstance().GetRandomLevelDefinitionForDifficulty(diffIndex + 1, selectLevels, exceptLevels, mustBeEasy);
+                LevelDefinition levelDef = LevelsManager.GetInstance().GetRandomLevelDefinitionForDifficulty(diffIndex + 1, selectLevels, exceptLevels, mustBeEasy);
 
-                if(level2 != null)
+                if(levelDef != null)
                 {
-                    selectLevels.Add(level2.Id);
+                    selectLevels.Add(levelDef.Id);
 
                     // Once a platform is picked, every id in its group is excluded, so one stage
                     // never has two platforms from the same group.
-                    List<int> idsWithSameGroup = LevelsManager.GetInstance().GetLevelIdsWithSameGroupAsForLevel(level2.Id);
+                    List<int> idsWithSameGroup = LevelsManager.GetInstance().GetLevelIdsWithSameGroupAsForLevel(levelDef.Id);
                     foreach(int id in idsWithSameGroup)
                     {
                         exceptLevels.Add(id);
@@ -393,17 +393,17 @@ public class Profile : MonoBehaviour
             bool isNearEasyRotBallExists = false;
             for(int i = 0; i < 4; i++)
             {
-                LevelDefinition level2 = LevelsManager.GetInstance().GetRandomLevelDefinition(selectLevels, exceptLevels, isNearEasyRotBallExists);
-                if(level2 != null)
+                LevelDefinition levelDef = LevelsManager.GetInstance().GetRandomLevelDefinition(selectLevels, exceptLevels, isNearEasyRotBallExists);
+                if(levelDef != null)
                 {
-                    selectLevels.Add(level2.Id);
+                    selectLevels.Add(levelDef.Id);
                     // After one difficulty 4 or 5 pick, the flag is passed into every later pick.
-                    if(level2.Difficulty == 5 || level2.Difficulty == 4)
+                    if(levelDef.Difficulty == 5 || levelDef.Difficulty == 4)
                     {
                         isNearEasyRotBallExists = true;
                     }
 
-                    List<int> idsWithSameGroup = LevelsManager.GetInstance().GetLevelIdsWithSameGroupAsForLevel(level2.Id);
+                    List<int> idsWithSameGroup = LevelsManager.GetInstance().GetLevelIdsWithSameGroupAsForLevel(levelDef.Id);
                     foreach(int id in idsWithSameGroup)
                     {
                         exceptLevels.Add(id);

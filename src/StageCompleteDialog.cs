@@ -33,7 +33,7 @@ public class StageCompleteDialog : MonoBehaviour {
     public Button TargetButton;
 
     private int mCurrentCrystals;
-    private int mCurrentCrystals2;
+    private int mLandedCrystals;
     private float mBall1Val;
     private float mBall2Val;
     private bool mWasBallEffect;
@@ -125,21 +125,21 @@ public class StageCompleteDialog : MonoBehaviour {
         List<BallSkinDefinition> prevBalls = BallSkinsManager.GetInstance().GetPrevBallSkin(currentCrystals);
 
         mCurrentCrystals = currentCrystals;
-        mCurrentCrystals2 = currentCrystals;
+        mLandedCrystals = currentCrystals;
 
-        float val1 = 0.0f;
+        float barStart = 0.0f;
         // Fallback right end of the bar (current + 1000) when no next skin exists.
-        float val2 = currentCrystals + 1000;
+        float barEnd = currentCrystals + 1000;
 
-        float min = val1;
-        float max = val2;
-        float val3 = val2;
+        float min = barStart;
+        float max = barEnd;
+        float ball3Value = barEnd;
 
         LevelCrystals.text = "+" + mLevelCrystalsCounter;
 
         if (prevBalls.Count > 0)
         {
-            val1 = prevBalls[prevBalls.Count - 1].Price;
+            barStart = prevBalls[prevBalls.Count - 1].Price;
             BallSkinDefinition ballSkin = prevBalls[prevBalls.Count - 1];
             Sprite ballSprite = ballSkin.GetSprite();
             if (ballSprite != null)
@@ -167,7 +167,7 @@ public class StageCompleteDialog : MonoBehaviour {
 
         if (nextBalls.Count > 0)
         {
-            val2 = nextBalls[0].Price;
+            barEnd = nextBalls[0].Price;
             BallSkinDefinition nextBallSkin = nextBalls[0];
             mNextBallSkinDef = nextBallSkin;
 
@@ -200,7 +200,7 @@ public class StageCompleteDialog : MonoBehaviour {
         {
             // With two upcoming skins, the bar's right end becomes the second skin's price, so the
             // first next skin sits inside the bar.
-            val2 = nextBalls[1].Price;
+            barEnd = nextBalls[1].Price;
             BallSkinDefinition nextBallSkin = nextBalls[1];
 
             Sprite ballSprite = BallSkinsManager.GetInstance().GetHiddenBallSprite();
@@ -227,21 +227,21 @@ public class StageCompleteDialog : MonoBehaviour {
         }
 
 
-        min = val1;
-        val3 = val2;
+        min = barStart;
+        ball3Value = barEnd;
 
         // Widens the bar so the profile total never runs past its right end.
-        if (val2 < Profile.GetInstance().data.Crystals)
+        if (barEnd < Profile.GetInstance().data.Crystals)
         {
-            val2 = Profile.GetInstance().data.Crystals;
+            barEnd = Profile.GetInstance().data.Crystals;
         }
 
-        // Pads 15% of the range on each side so the end markers are not clipped. Example: val1 =
-        // 100 and val2 = 500 give a width of 400, so the slider spans 40 to 560.
-        float sliderWidth =  val2 - val1;
+        // Pads 15% of the range on each side so the end markers are not clipped. Example:
+        // barStart = 100 and barEnd = 500 give a width of 400, so the slider spans 40 to 560.
+        float sliderWidth =  barEnd - barStart;
 
-        ProgressSlider.minValue = val1 - 0.15f * sliderWidth;
-        ProgressSlider.maxValue = val2 + 0.15f * sliderWidth;
+        ProgressSlider.minValue = barStart - 0.15f * sliderWidth;
+        ProgressSlider.maxValue = barEnd + 0.15f * sliderWidth;
         ProgressSlider.value = mCurrentCrystals;
 
         // Reveal threshold: the first next skin's price. If no next skin exists it stays
@@ -283,9 +283,9 @@ public class StageCompleteDialog : MonoBehaviour {
         LeanTween.alphaText(Price2.rectTransform, 0.0f, 0.0f).setOnCompleteOnStart(true);
         LeanTween.alpha(Price2.rectTransform, 0.0f, 0.0f).setOnCompleteOnStart(true);
 
-        // The slider is left at val3 here only for placement; UpdateCrystalsSlider resets it to
-        // the real count straight after.
-        ProgressSlider.value = val3;
+        // The slider is left at ball3Value here only for placement; UpdateCrystalsSlider resets it
+        // to the real count straight after.
+        ProgressSlider.value = ball3Value;
 
         pos = Ball3.rectTransform.position;
         pos.x = Knob.rectTransform.position.x;
@@ -367,8 +367,8 @@ public class StageCompleteDialog : MonoBehaviour {
     /// </summary>
     private void CrystalAfterTick()
     {
-        mCurrentCrystals2++;
-        UpdateCrystalsSlider(mCurrentCrystals2);
+        mLandedCrystals++;
+        UpdateCrystalsSlider(mLandedCrystals);
     }
 
     public void UpdateCrystalsSlider(int _val)
